@@ -1,0 +1,5 @@
+namespace GarsaLia.MiddleWares
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ApplyAccessMiddlewareAttribute: Attribute { }
+}
