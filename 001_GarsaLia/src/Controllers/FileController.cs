@@ -1,6 +1,5 @@
 using BusinessLayer.ApiResponses;
 using BusinessLayer.Services.FileServices;
-using BusinessLayer.Services.UploadPdfServices;
 using DataLayer.Dtos.FileDto;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

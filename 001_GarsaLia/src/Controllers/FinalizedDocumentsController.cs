@@ -1,8 +1,6 @@
 using System.IO;
 using BusinessLayer.ApiResponses;
 using BusinessLayer.Services.FinalizedDocumentsServices;
-using BusinessLayer.Services.UploadPdfServices;
-using DataLayer.Dtos.FinalizedDocumentsDto;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using System.Security.Claims;

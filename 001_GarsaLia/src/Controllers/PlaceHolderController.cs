@@ -1,6 +1,5 @@
 using System;
 using BusinessLayer.ApiResponses;
-using BusinessLayer.Enums;
 using BusinessLayer.Services.PlaceHolderServices;
 using DataLayer.Dtos.PlaceHolderDto;
 using Microsoft.AspNetCore.Authorization;

@@ -1,11 +1,7 @@
 using System.Security.Claims;
 using BusinessLayer.ApiResponses;
-using BusinessLayer.Services.AccountServices;
-using BusinessLayer.Services.MailServices;
 using BusinessLayer.Services.StaffServices;
-using BusinessLayer.Services.OrganizationServices;
 using BusinessLayer.Services.PoliceTempalteServices;
-using DataLayer.Dtos.OrganizationDtos.NewFolder;
 using DataLayer.Dtos.PoliceTemplateDto;
 using DataLayer.Utils;
 using DataLayer.Dtos.PoliceTemplateDto.UpdatePoliceTemplateDto;

@@ -1,4 +1,3 @@
-using DataLayer.Repository.Interface.ISearchCaseRepo;
 using DataLayer.Utils;
 using System;
 using System.Linq;

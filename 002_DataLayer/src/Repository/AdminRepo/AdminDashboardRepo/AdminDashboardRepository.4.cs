@@ -29,7 +29,7 @@ public partial class AdminDashboardRepository : IAdminDashboardRepository
         var today = DateTime.UtcNow.Date.AddDays(1).AddTicks(-1).Date;
 
         // Matching ignores case, so "LastWeek" and "lastweek" select the same branch.
-        switch (type.ToLower())
+        switch (type?.ToLower())
         {
             // Rolling windows measured back from the current UTC instant, not calendar days.
             // "daily" is the last 24 hours, and "monthly", "quarterly" and "yearly" are fixed 30,

@@ -4,7 +4,6 @@ using System.Linq;
 
 using DataLayer.Dtos.AdminDtos.DashboardDto;
 using GarsaLia.Configurations;
-using GarsaLia.Data;
 
 
 namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
-using DataLayer.Base;
-using LoggingService;
 using DataLayer.Models;
 using MailKit;
 using GarsaLia.Models;
