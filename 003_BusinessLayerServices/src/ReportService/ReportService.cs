@@ -105,8 +105,14 @@ namespace BusinessLayer.Services.ReportService
             uploadReportDto.uploadCaseDtos = new List<UploadReportDto.UploadCaseDto>();
 
             // Initialize Python Runtime
+            // The engine starts once for the program: it cannot start again after a shutdown, and
+            // each upload then takes the interpreter lock on its own thread.
             InitializePythonRunTime();
-            PythonEngine.Initialize();
+            if (!PythonEngine.IsInitialized)
+            {
+                PythonEngine.Initialize();
+                PythonEngine.BeginAllowThreads();
+            }
             try
             {
                 using (Py.GIL())
@@ -184,10 +190,6 @@ namespace BusinessLayer.Services.ReportService
             {
                 Console.WriteLine(ex.Message);
                 return new ResponseType { StatusCode = 500, Title = ex.Message };
-            }
-            finally
-            {
-                PythonEngine.Shutdown();
             }
         }
 
