@@ -76,6 +76,8 @@ public class FinalizeTests
         Assert.Equal(new[] { "Pat One", "Sam Two" }, passengers.Select(x => (string)x["name"]).OrderBy(x => x));
         Assert.Equal(expected, await PageHeights((string)passengers[0]["url"]));
         Assert.Contains(links, x => (string)x["type"] == "coverletter");
+        var (_, coverLetters) = await _app.Post("/api/downloads/cover-letters", token, new { caseIds = new[] { caseId } });
+        Assert.Equal(new[] { PageSize.A4.Height }, await PageHeights((string)coverLetters["data"].Single()["url"]));
 
         var (_, individual) = await _app.Get("/api/finalized-documents/individual-documents", token);
         Assert.Equal(2, (int)individual["data"]["totalCount"]);
@@ -109,5 +111,16 @@ public class FinalizeTests
         Assert.Equal(HttpStatusCode.OK, csvStatus);
         Assert.Contains("C-100", (string)csv["text"]);
         Assert.Contains("C-200", (string)csv["text"]);
+    }
+
+    [Fact]
+    public async Task Police_report_downloads_answer_links_to_the_stored_reports()
+    {
+        var (token, reportId, _) = await _app.NewReport();
+        var (status, body) = await _app.Post("/api/downloads/police-reports", token, new { reportIds = new[] { reportId } });
+        Assert.Equal(HttpStatusCode.OK, status);
+        Assert.Equal(4, (await PageHeights((string)body["data"].Single()["url"])).Length);
+        Assert.Equal(HttpStatusCode.NotFound, (await _app.Post("/api/downloads/police-reports", token, new { reportIds = new[] { Guid.NewGuid() } })).status);
+        Assert.Equal(HttpStatusCode.NotFound, (await _app.Post("/api/downloads/cover-letters", token, new { caseIds = new[] { Guid.NewGuid() } })).status);
     }
 }
