@@ -6,12 +6,6 @@ using Stripe;
 
 namespace DataLayer.Contracts
 {
-    public interface IStripeAppService
-    {
-        Task<StripeCustomer> AddStripeCustomerAsync(AddStripeCustomer customer, CancellationToken ct);
-        Task<StripePayment> AddStripePaymentAsync(AddStripePayment payment, CancellationToken ct);
-    }
-
     /// <summary>
     /// Talks to the Stripe API at Stripe:ApiBase with the secret key of the admin's Stripe settings.
     /// </summary>

@@ -5,11 +5,6 @@ using MimeKit;
 
 namespace DataLayer.EmailConfigurations
 {
-    public interface IEmailServices
-    {
-        Task<bool> SendEmailAsync(string to, string subject, string html);
-    }
-
     public class EmailServices : IEmailServices
     {
         private readonly IConfiguration _configuration;

@@ -10,18 +10,4 @@ namespace DataLayer.Enums
         Users,
         Revenue
     }
-
-    public enum DateFilters
-    {
-        Today = 1,
-        Yesterday,
-        CurrentWeek,
-        CurrentMonth,
-        CurrentQuarter,
-        CurrentYear,
-        LastWeek,
-        LastMonth,
-        LastQuarter,
-        LastYear
-    }
 }

@@ -9,16 +9,6 @@ using Newtonsoft.Json.Linq;
 
 namespace DataLayer.Repository.CoverTemplateRepo
 {
-    public interface ICoverTemplateRepository
-    {
-        Task<ResponseType> UploadCoverTemplate(CreateCoverTemplateDto createCoverTemplateDto, string filePath, string fileName, Guid userId);
-        Task<ResponseType> DeleteCoverTemplateById(Guid coverTemplateId, Guid userId);
-        Task<ResponseType> GetAllCoverTemplates(Guid userId, int pageNo, int pageSize, string? templateName, DateTime? date);
-        Task<ResponseType> GetCoverTemplateById(Guid coverTemplateId, Guid userId);
-        Task<ResponseType> UpdateCoverTemplate(UpdateCoverTemplateDto updateCoverTemplateDto);
-        Task<ResponseType> GetCoverTemplateByIdWithCaseDetails(CoverLetterViewDto coverLetterViewDto);
-    }
-
     /// <summary>
     /// Keeps to PoliceTemplateRepository's shapes and messages; a cover template's coordinates
     /// live in the same Coordinate rows, under CoverTemplateId.

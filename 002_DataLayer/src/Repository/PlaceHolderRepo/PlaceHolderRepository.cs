@@ -6,15 +6,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace DataLayer.Repository.PlaceHolderRepo
 {
-    public interface IPlaceHolderRepository
-    {
-        Task<ResponseType> CreatePlaceHolder(CreatePlaceHolderDto createPlaceHolderDto, Guid userId);
-        Task<ResponseType> DeletePlaceHolderById(Guid placeholderId, Guid userId);
-        Task<ResponseType> UpdatePlaceHolderById(UpdatePlaceHolderDto updatePlaceHolderDto);
-        Task<ResponseType> GetPlaceHolder(Guid userId, Guid placeholderId);
-        Task<ResponseType> GetAllPlaceHolders(Guid userId, int pageNo, int pageSize, string? placeholderName);
-    }
-
     /// <summary>
     /// A placeholder belongs to the account (ParentId ?? Id), as PoliceTemplateRepository reads it.
     /// </summary>

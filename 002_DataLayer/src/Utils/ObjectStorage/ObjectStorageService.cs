@@ -7,13 +7,6 @@ using Microsoft.Extensions.Configuration;
 
 namespace DataLayer.Utils.ObjectStorage
 {
-    public interface IObjectStorageService
-    {
-        Task<string> GetObject(string key, int minutes);
-        Task<dynamic> CreateObject(string path, IFormFile file, string fileName = "", bool isPublic = false);
-        Task<dynamic> RenameObject(string folder, string oldName, string newName, bool isPublic = false);
-    }
-
     /// <summary>
     /// S3-compatible object storage: endpoint, bucket and keys from the ObjectStorage settings,
     /// path-style addressing.

@@ -7,12 +7,6 @@ using Microsoft.IdentityModel.Tokens;
 
 namespace DataLayer.Utils.TokenClaims
 {
-    public interface IJwtToken
-    {
-        Guid ExtractUserId();
-        string GenerateToken(Guid userId, string role);
-    }
-
     public class JwtToken : IJwtToken
     {
         private readonly IHttpContextAccessor _httpContextAccessor;

@@ -1,0 +1,8 @@
+namespace DataLayer.Configurations
+{
+    public enum CaseExtractionMethod
+    {
+        Automatic,
+        Manual
+    }
+}

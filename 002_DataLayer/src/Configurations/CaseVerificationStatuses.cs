@@ -1,0 +1,8 @@
+namespace GarsaLia.Configurations
+{
+    public enum CaseVerificationStatuses
+    {
+        Verified,
+        UnVerified
+    }
+}

@@ -1,0 +1,9 @@
+namespace GarsaLia.Configurations
+{
+    public enum QualificationStatuses
+    {
+        Qualified,
+        UnQualified,
+        StandBy
+    }
+}

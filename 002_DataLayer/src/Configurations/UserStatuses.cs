@@ -1,0 +1,10 @@
+namespace GarsaLia.Configurations
+{
+    public enum UserStatuses
+    {
+        Active,
+        Blocked,
+        Approved,
+        DeActive
+    }
+}

@@ -1,0 +1,7 @@
+namespace DataLayer.Dtos.DownloadDtos
+{
+    public class DownloadCoverLetterDto
+    {
+        public List<Guid> CaseIds { get; set; } = new();
+    }
+}

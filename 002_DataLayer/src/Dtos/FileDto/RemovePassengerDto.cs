@@ -1,0 +1,7 @@
+namespace DataLayer.Dtos.FileDto
+{
+    public class RemovePassengerDto
+    {
+        public int Index { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DataLayer.EmailConfigurations
+{
+    public interface IEmailServices
+    {
+        Task<bool> SendEmailAsync(string to, string subject, string html);
+    }
+}

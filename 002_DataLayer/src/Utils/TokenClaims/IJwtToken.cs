@@ -1,0 +1,8 @@
+namespace DataLayer.Utils.TokenClaims
+{
+    public interface IJwtToken
+    {
+        Guid ExtractUserId();
+        string GenerateToken(Guid userId, string role);
+    }
+}

@@ -1,0 +1,6 @@
+namespace BusinessLayer.Services.AdminServices.AdminRoleServices
+{
+    public interface IAdminRoleService : BusinessLayer.Services.RoleServices.IRoleService
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using DataLayer.Dtos.PlaceHolderDto;
+using DataLayer.Utils;
+
+namespace BusinessLayer.Services.PlaceHolderServices
+{
+    public interface IPlaceHolderService
+    {
+        Task<ResponseType> CreatePlaceHolder(CreatePlaceHolderDto createPlaceHolderDto, Guid userId);
+        Task<ResponseType> DeletePlaceHolderById(Guid placeholderId, string password, Guid userId);
+        Task<ResponseType> UpdatePlaceHolderById(UpdatePlaceHolderDto updatePlaceHolderDto);
+        Task<ResponseType> GetPlaceHolder(Guid userId, Guid placeholderId);
+        Task<ResponseType> GetAllPlaceHolders(Guid userId, int pageNo, int pageSize, string? placeholderName);
+    }
+}

@@ -1,0 +1,6 @@
+namespace BusinessLayer.Services.UserServices
+{
+    public interface IUserService
+    {
+    }
+}
