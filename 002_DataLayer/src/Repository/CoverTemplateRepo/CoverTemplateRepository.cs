@@ -1,3 +1,4 @@
+using AutoMapper;
 using DataLayer.Dtos.CoverTemplateDto;
 using DataLayer.Dtos.CoverTemplateDto.UpdateCoverTemplateDtos;
 using DataLayer.Utils;
@@ -17,11 +18,13 @@ namespace DataLayer.Repository.CoverTemplateRepo
     {
         private readonly PrmsDbContext _context;
         private readonly IObjectStorageService _objectStorageService;
+        private readonly IMapper _mapper;
 
-        public CoverTemplateRepository(PrmsDbContext context, IObjectStorageService objectStorageService)
+        public CoverTemplateRepository(PrmsDbContext context, IObjectStorageService objectStorageService, IMapper mapper)
         {
             _context = context;
             _objectStorageService = objectStorageService;
+            _mapper = mapper;
         }
 
         public async Task<ResponseType> UploadCoverTemplate(CreateCoverTemplateDto createCoverTemplateDto, string filePath, string fileName, Guid userId)
@@ -87,21 +90,16 @@ namespace DataLayer.Repository.CoverTemplateRepo
             foreach (var dto in updateCoverTemplateDto.updateCoordinatesDtos)
             {
                 var coordinate = await _context.Coordinates.FirstOrDefaultAsync(c => c.Id == dto.Id);
-                if (coordinate == null)
+                if (coordinate != null)
                 {
-                    coordinate = new Coordinate { Id = dto.Id, CoverTemplateId = updateCoverTemplateDto.CoverTemplateId };
-                    _context.Coordinates.Add(coordinate);
+                    _mapper.Map(dto, coordinate);
                 }
-                coordinate.PlaceHolderId = dto.PlaceHolderId;
-                coordinate.X1 = dto.X1;
-                coordinate.Y1 = dto.Y1;
-                coordinate.X2 = dto.X2;
-                coordinate.Y2 = dto.Y2;
-                coordinate.CanvasWidth = dto.CanvasWidth;
-                coordinate.CanvasHeight = dto.CanvasHeight;
-                coordinate.BoxWidth = dto.BoxWidth;
-                coordinate.BoxHeight = dto.BoxHeight;
-                coordinate.PageNo = dto.PageNo;
+                else
+                {
+                    var newCoordinate = _mapper.Map<Coordinate>(dto);
+                    newCoordinate.CoverTemplateId = updateCoverTemplateDto.CoverTemplateId;
+                    _context.Coordinates.Add(newCoordinate);
+                }
             }
             await _context.SaveChangesAsync();
             return Paging.Result(200, "Cover template updated successfully.");
