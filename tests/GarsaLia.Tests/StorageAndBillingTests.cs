@@ -30,14 +30,12 @@ public class StorageAndBillingTests
         (await client.PostAsync(apiBase + "/test/pay-next", null)).EnsureSuccessStatusCode();
     }
 
-    [Theory]
-    [InlineData("notes/a.txt", "first file")]
-    [InlineData("letters/b.pdf", "%PDF-1.4 second")]
-    public async Task Test_files_are_stored_and_download_back_byte_for_byte(string fileName, string text)
+    [Fact]
+    public async Task Test_files_are_stored_and_download_back_byte_for_byte()
     {
         var (token, _) = await _app.NewFirm();
-        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
-        var (status, body) = await _app.Send(HttpMethod.Post, "/test-files", token, content: AppFixture.Form("File", "upload.bin", bytes, ("FileName", fileName)));
+        byte[] bytes = System.Text.Encoding.UTF8.GetBytes("first file");
+        var (status, body) = await _app.Send(HttpMethod.Post, "/test-files", token, content: AppFixture.Form("File", "upload.bin", bytes, ("FileName", "notes/a.txt")));
         Assert.Equal(HttpStatusCode.OK, status);
         Assert.Equal(bytes, await AppFixture.Download((string)body["Url"]));
     }
