@@ -62,8 +62,7 @@ namespace DataLayer.Repository.StaffRepo
 
         public async Task<ResponseType> ViewStaff(int pageNo, int pageSize, Guid userId, string? name, string? email, string? phone)
         {
-            var user = await _context.Users.FindAsync(userId);
-            var ownerId = user.ParentId ?? user.Id;
+            var ownerId = await Ownership.OwnerId(_context, userId);
             var query = _context.Users.Where(x => x.ParentId == ownerId);
             if (!string.IsNullOrEmpty(name))
             {
