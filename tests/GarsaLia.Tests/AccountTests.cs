@@ -36,8 +36,12 @@ public class AccountTests
         Assert.Equal("organization", (string)me["data"]["systemRole"]);
         Assert.Null(me["data"]["password"]);
 
+        Assert.True(new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler().ReadJwtToken(token).ValidTo <= DateTime.UtcNow.AddMinutes(30));
         Assert.Equal(HttpStatusCode.OK, (await _app.Post("/api/auth/logout", token)).status);
         Assert.Equal(HttpStatusCode.Unauthorized, (await _app.Get("/api/auth/me", token)).status);
+        // Login, logout, login within the same second: the second token is a new one and works.
+        await _app.Post("/api/auth/logout", await _app.Login("/api/auth/login", email, "secret1"));
+        Assert.Equal(HttpStatusCode.OK, (await _app.Get("/api/auth/me", await _app.Login("/api/auth/login", email, "secret1"))).status);
     }
 
     [Fact]
@@ -115,6 +119,15 @@ public class AccountTests
         }
         Assert.Equal(HttpStatusCode.OK, (await _app.Post($"/api/profile/verify-two-factor-phone-otp?otp={otp}", token)).status);
         Assert.True((bool)(await _app.Get("/api/profile", token)).body["data"]["twoFactorPhone"]);
+
+        var (_, first) = await _app.Post("/api/auth/login", null, new { email, password = "secret1" });
+        Assert.True((bool)first["data"]["twoFactor"]);
+        Assert.Null(first["data"]["token"]);
+        using (var scope = _app.Factory.Services.CreateScope())
+        {
+            otp = scope.ServiceProvider.GetRequiredService<PrmsDbContext>().Users.Single(x => x.Email == email).Otp.Value;
+        }
+        Assert.NotNull((string)(await _app.Post("/api/auth/login", null, new { email, password = "secret1", otp })).body["data"]["token"]);
     }
 
     [Fact]

@@ -60,6 +60,7 @@ public class DashboardTests
     {
         var (_, firmId) = await FirmWithData();
         string admin = await _app.AdminToken();
+        await _app.Put($"/api/admin/subscriber/update-subscriber-package?type=Monthly&days=30&userId={firmId}", admin);
         var (status, body) = await _app.Get($"/api/admin/dashboard?organization={firmId}", admin);
         Assert.Equal(HttpStatusCode.OK, status);
         var data = body["data"];
@@ -76,6 +77,9 @@ public class DashboardTests
         }
         var (unknown, unknownBody) = await _app.Get("/api/admin/dashboard?type=sometime", admin);
         Assert.Equal(HttpStatusCode.OK, unknown);
-        Assert.NotEmpty(unknownBody["data"]["organizations"]);
+        foreach (var organizations in new[] { data["organizations"], unknownBody["data"]["organizations"] })
+        {
+            Assert.Equal("Renewed", (string)organizations.Single(x => (Guid)x["id"] == firmId)["status"]);
+        }
     }
 }

@@ -60,7 +60,7 @@ public class FinalizeTests
     [Fact]
     public async Task Finalize_case_merges_in_the_given_order_and_makes_a_copy_per_passenger()
     {
-        var (token, _, caseId, coverId, marketingId) = await Setup();
+        var (token, reportId, caseId, coverId, marketingId) = await Setup();
         var (status, _) = await _app.Post("/api/file/finalize-case", token, new object[]
         {
             new { type = "case", id = caseId, sequence = 0 },
@@ -83,6 +83,13 @@ public class FinalizeTests
         Assert.Equal(2, (int)individual["data"]["totalCount"]);
         var (_, finalized) = await _app.Get("/api/finalized-documents?templateName=form", token);
         Assert.Equal(caseId, (Guid)finalized["data"]["finalizedDocuments"][0]["caseId"]);
+
+        // Without a cover template the job stores the cover path "false": no cover letter is listed.
+        var (_, cases) = await _app.Get($"/api/file/view-report-by-id?reportId={reportId}", token);
+        Guid uncovered = (Guid)cases["data"]["cases"].First(c => (Guid)c["id"] != caseId)["id"];
+        await _app.Post("/api/file/finalize-case", token, new object[] { new { type = "case", id = uncovered, sequence = 0 } });
+        Assert.DoesNotContain(await WaitForLinks($"/api/finalized-documents/download/{uncovered}", token, 1), x => (string)x["type"] == "coverletter");
+        Assert.Equal(HttpStatusCode.NotFound, (await _app.Post("/api/downloads/cover-letters", token, new { caseIds = new[] { uncovered } })).status);
     }
 
     [Fact]

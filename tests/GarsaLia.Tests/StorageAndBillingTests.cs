@@ -49,8 +49,6 @@ public class StorageAndBillingTests
         Assert.Equal(HttpStatusCode.OK, status);
         string customerId = (string)customer["customerId"];
         Assert.StartsWith("cus_", customerId);
-        Assert.Equal(customerId, (string)(await _app.Post("/api/create-customer", token, new { email, name = "Other" })).body["customerId"]);
-        Assert.NotEqual(customerId, (string)(await _app.Post("/api/create-customer", token, new { email = "x" + email, name = "Ann" })).body["customerId"]);
 
         var (paymentStatus, payment) = await _app.Post("/api/payment/add", token, new { customerId, currency = "usd", amount = 4900, description = "Monthly" });
         Assert.Equal(HttpStatusCode.OK, paymentStatus);

@@ -70,12 +70,13 @@ namespace DataLayer.Repository.AuthRepo
             {
                 return Paging.Result(403, "Your account is not active.");
             }
-            if (user.TwoFactorEmail)
+            if (user.TwoFactorEmail || user.TwoFactorPhone)
             {
                 if (otp == null)
                 {
-                    await SendOtp(user, "email");
-                    return Paging.Result(200, "Two-factor code sent to your email.", new { twoFactor = true });
+                    string type = user.TwoFactorEmail ? "email" : "phone";
+                    await SendOtp(user, type);
+                    return Paging.Result(200, $"Two-factor code sent to your {type}.", new { twoFactor = true });
                 }
                 if (!OtpMatches(user, otp.Value))
                 {

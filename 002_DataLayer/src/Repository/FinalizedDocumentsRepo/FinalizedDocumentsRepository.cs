@@ -140,7 +140,7 @@ namespace DataLayer.Repository.FinalizedDocumentsRepo
 
         public async Task<ResponseType> DownloadCoverLetter(DownloadCoverLetterDto downloadCoverLetterDto)
         {
-            var cases = await _context.Cases.Where(x => downloadCoverLetterDto.CaseIds.Contains(x.Id) && x.CoverTempaltePath != null && x.CoverTempaltePath != "").ToListAsync();
+            var cases = await _context.Cases.Where(x => downloadCoverLetterDto.CaseIds.Contains(x.Id) && x.CoverTempaltePath != null && x.CoverTempaltePath != "" && x.CoverTempaltePath != "false").ToListAsync();
             if (cases.Count == 0)
             {
                 return Paging.Result(404, "Data not found.");
@@ -160,7 +160,7 @@ namespace DataLayer.Repository.FinalizedDocumentsRepo
             {
                 links.Add(new { foundCase.Id, Type = "case", Name = foundCase.CaseName, Url = await Link(foundCase.FinalizedDocumentPath) });
             }
-            if ((type == null || type == "coverletter") && !string.IsNullOrEmpty(foundCase.CoverTempaltePath))
+            if ((type == null || type == "coverletter") && !string.IsNullOrEmpty(foundCase.CoverTempaltePath) && foundCase.CoverTempaltePath != "false")
             {
                 links.Add(new { foundCase.Id, Type = "coverletter", Name = foundCase.CaseName, Url = await Link(foundCase.CoverTempaltePath) });
             }

@@ -33,8 +33,8 @@ namespace DataLayer.Utils.TokenClaims
             var token = new JwtSecurityToken(
                 _configuration["Jwt:Issuer"],
                 _configuration["Jwt:Audience"],
-                new[] { new Claim(ClaimTypes.NameIdentifier, userId.ToString()), new Claim(ClaimTypes.Role, role) },
-                expires: DateTime.UtcNow.AddHours(double.Parse(_configuration["Jwt:Hours"] ?? "24")),
+                new[] { new Claim(ClaimTypes.NameIdentifier, userId.ToString()), new Claim(ClaimTypes.Role, role), new Claim(JwtRegisteredClaimNames.Jti, Guid.NewGuid().ToString()) },
+                expires: DateTime.UtcNow.AddMinutes(double.Parse(_configuration["Jwt:Minutes"] ?? "30")),
                 signingCredentials: new SigningCredentials(key, SecurityAlgorithms.HmacSha256));
             return new JwtSecurityTokenHandler().WriteToken(token);
         }

@@ -88,7 +88,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
             var result = new List<FirmDto>();
             // Only users whose role is named "organization" are listed; users without a role are
             // left out.
-            var organizations = await _context.Users.Where(x => x.userRole != null && x.userRole.Name == "organization").OrderBy(x => x.FirmName).ToListAsync();
+            var organizations = await _context.Users.Include(x => x.payments).Where(x => x.userRole != null && x.userRole.Name == "organization").OrderBy(x => x.FirmName).ToListAsync();
             foreach (var organization in organizations)
             {
                 var firmDto = new FirmDto()
