@@ -160,7 +160,7 @@ namespace DataLayer.Repository.FinalizedDocumentsRepo
             {
                 links.Add(new { foundCase.Id, Type = "case", Name = foundCase.CaseName, Url = await Link(foundCase.FinalizedDocumentPath) });
             }
-            if ((type == null || type == "coverletter") && !string.IsNullOrEmpty(foundCase.CoverTempaltePath) && foundCase.CoverTempaltePath != "false")
+            if ((type == null || type == "coverletter") && Stored(foundCase.CoverTempaltePath))
             {
                 links.Add(new { foundCase.Id, Type = "coverletter", Name = foundCase.CaseName, Url = await Link(foundCase.CoverTempaltePath) });
             }
@@ -176,7 +176,15 @@ namespace DataLayer.Repository.FinalizedDocumentsRepo
 
         private async Task<string?> Link(string? key)
         {
-            return string.IsNullOrEmpty(key) || key == "false" ? null : await _objectStorageService.GetObject(key, 30);
+            return Stored(key) ? await _objectStorageService.GetObject(key!, 30) : null;
+        }
+
+        /// <summary>
+        /// The finalize job stores "false" where a file could not be made.
+        /// </summary>
+        private static bool Stored(string? key)
+        {
+            return !string.IsNullOrEmpty(key) && key != "false";
         }
 
         private static string Escape(string? value)
