@@ -10,7 +10,7 @@ namespace DataLayer.Dtos.UserDto
         [Required]
         public string Password { get; set; } = "";
         /// <summary>
-        /// The mailed code, asked for when two-factor by e-mail is on.
+        /// The code sent by e-mail, or to the log for a phone, asked for when two-factor is on.
         /// </summary>
         public int? Otp { get; set; }
     }
