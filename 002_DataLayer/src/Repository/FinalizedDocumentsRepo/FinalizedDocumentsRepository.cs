@@ -140,7 +140,7 @@ namespace DataLayer.Repository.FinalizedDocumentsRepo
 
         public async Task<ResponseType> DownloadCoverLetter(DownloadCoverLetterDto downloadCoverLetterDto)
         {
-            var cases = await _context.Cases.Where(x => downloadCoverLetterDto.CaseIds.Contains(x.Id) && x.CoverTempaltePath != null && x.CoverTempaltePath != "" && x.CoverTempaltePath != "false").ToListAsync();
+            var cases = (await _context.Cases.Where(x => downloadCoverLetterDto.CaseIds.Contains(x.Id)).ToListAsync()).Where(x => Stored(x.CoverTempaltePath)).ToList();
             if (cases.Count == 0)
             {
                 return Paging.Result(404, "Data not found.");
