@@ -110,7 +110,7 @@ namespace GarsaLia
 
                 byte[] byteArray = pdfData;
                
-                 PdfLoadedDocument loadedDocument = new PdfLoadedDocument(byteArray);
+                 using PdfLoadedDocument loadedDocument = new PdfLoadedDocument(byteArray);
                 PdfFont font = new PdfStandardFont(PdfFontFamily.Helvetica, 15);
 
                 for (int i = 0; i < 5 && i < loadedDocument.Pages.Count; i++)

@@ -127,7 +127,7 @@ namespace Syncfusion.Pdf
 
 namespace Syncfusion.Pdf.Parsing
 {
-    public class PdfLoadedDocument
+    public class PdfLoadedDocument : IDisposable
     {
         private readonly byte[] _bytes;
 
@@ -162,6 +162,11 @@ namespace Syncfusion.Pdf.Parsing
             reader.Close();
             var bytes = output.ToArray();
             stream.Write(bytes, 0, bytes.Length);
+        }
+
+        // Each call above opens and closes its own reader, so nothing stays open to release.
+        public void Dispose()
+        {
         }
     }
 }

@@ -1,6 +1,12 @@
 using System.Net;
+using System.Net.Http.Headers;
+using BusinessLayer.Services.DownloadServices;
+using DataLayer.Dtos.DownloadDtos;
+using DataLayer.Utils;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
 namespace GarsaLia.Tests;
@@ -114,7 +120,8 @@ public class FinalizeTests
         var links = await WaitForLinks($"/api/finalized-documents/download-bulk/{reportId}?type=case", token, 2);
         Assert.Equal(2, links.Count);
 
-        var (csvStatus, csv) = await _app.Get($"/api/finalized-documents/export-excell-data/{reportId}");
+        Assert.Equal(HttpStatusCode.Unauthorized, (await _app.Get($"/api/finalized-documents/export-excell-data/{reportId}")).status);
+        var (csvStatus, csv) = await _app.Get($"/api/finalized-documents/export-excell-data/{reportId}", token);
         Assert.Equal(HttpStatusCode.OK, csvStatus);
         Assert.Contains("C-100", (string)csv["text"]);
         Assert.Contains("C-200", (string)csv["text"]);
@@ -129,5 +136,23 @@ public class FinalizeTests
         Assert.Equal(4, (await PageHeights((string)body["data"].Single()["url"])).Length);
         Assert.Equal(HttpStatusCode.NotFound, (await _app.Post("/api/downloads/police-reports", token, new { reportIds = new[] { Guid.NewGuid() } })).status);
         Assert.Equal(HttpStatusCode.NotFound, (await _app.Post("/api/downloads/cover-letters", token, new { caseIds = new[] { Guid.NewGuid() } })).status);
+
+        // A download that fails answers 500, not 200 with the error only in the body.
+        using var failing = _app.Factory.WithWebHostBuilder(builder => builder.ConfigureTestServices(services => services.AddScoped<IDownloadService, FailingDownloadService>()));
+        var client = failing.CreateClient();
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+        foreach (var url in new[] { "/api/downloads/police-reports", "/api/downloads/cover-letters" })
+        {
+            var response = await client.PostAsync(url, new StringContent("{}", System.Text.Encoding.UTF8, "application/json"));
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains("Storage failed.", await response.Content.ReadAsStringAsync());
+        }
+    }
+
+    private class FailingDownloadService : IDownloadService
+    {
+        public Task<ResponseType> DownloadPoliceReport(DownloadPoliceReportDto downloadPoliceReportDto) => throw new InvalidOperationException("Storage failed.");
+
+        public Task<ResponseType> DownloadCoverLetter(DownloadCoverLetterDto downloadCoverLetterDto) => throw new InvalidOperationException("Storage failed.");
     }
 }

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 
 namespace GarsaLia.Tests;
 
@@ -54,11 +55,14 @@ public class StaffRoleTests
         Assert.Equal(new[] { "File" }, role["permissions"].Select(x => (string)x["name"]));
         Assert.Contains((await _app.Get($"/api/{prefix}role/get-roles-for-ddl", token)).body["data"], x => (Guid)x["id"] == roleId);
 
-        string delete = admin ? $"/api/admin/role?roleId={roleId}&password=" : $"/api/role/{roleId}?password=";
-        var (refused, refusedBody) = await _app.Delete(delete + "wrong1", token);
+        // The admin route takes the password in the body, the firm route in the query.
+        Func<string, Task<(HttpStatusCode, JObject)>> delete = given => admin
+            ? _app.Send(HttpMethod.Delete, $"/api/admin/role?roleId={roleId}", token, given)
+            : _app.Delete($"/api/role/{roleId}?password={Uri.EscapeDataString(given)}", token);
+        var (refused, refusedBody) = await delete("wrong1");
         Assert.Equal(HttpStatusCode.Forbidden, refused);
         Assert.Equal("Provided password is invalid", (string)refusedBody["title"]);
-        Assert.Equal(HttpStatusCode.OK, (await _app.Delete(delete + Uri.EscapeDataString(password), token)).status);
+        Assert.Equal(HttpStatusCode.OK, (await delete(password)).Item1);
     }
 
     /// <summary>

@@ -30,11 +30,11 @@ namespace GarsaLia.Controllers
             }
             catch (Exception ex)
             {
-                return new ResponseType 
+                return StatusCode(500, new ResponseType 
                 { 
                     StatusCode = 500,
                     Title = ex.Message
-                };
+                });
             }
         }
 
@@ -48,11 +48,11 @@ namespace GarsaLia.Controllers
             }
             catch (Exception ex)
             {
-                return new ResponseType 
+                return StatusCode(500, new ResponseType 
                 {
                     StatusCode = 500, 
                     Title = ex.Message
-                };
+                });
             }
         }
     }

@@ -68,7 +68,6 @@ namespace GarsaLia.Controllers
             return StatusCode(result.StatusCode, result);
         }
 
-        [AllowAnonymous]
         [HttpGet("export-excell-data/{reportId}")]
         public async Task<IActionResult> ExportExcellData([FromRoute]Guid reportId)
         {

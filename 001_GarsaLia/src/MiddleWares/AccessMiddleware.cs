@@ -53,7 +53,7 @@ namespace GarsaLia.MiddleWares
                                     {
                                         var modifiedStr = "/" + name.Replace(" ", "-").ToLower();
 
-                                        if (requestedPath.ToLower().Contains(modifiedStr))
+                                        if ((requestedPath.ToLower() + "/").Contains(modifiedStr + "/"))
                                         {
                                             await _next(context);
                                             return;

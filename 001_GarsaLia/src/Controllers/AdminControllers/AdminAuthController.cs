@@ -46,9 +46,10 @@ namespace GarsaLia.Controllers.AdminControllers
             var identity = HttpContext.User.Identity as ClaimsIdentity;
             var userId = GetUserIdFromClaimsIdentity(identity);
             var res = await _adminAuthService.Me(userId);
-            // Overwrites whatever title the service set, even when the lookup failed and the
-            // status code is not 200.
-            res.Title = "User details fetched successfully";
+            if (res.StatusCode == 200)
+            {
+                res.Title = "User details fetched successfully";
+            }
             return StatusCode(res.StatusCode, res);
         }
 

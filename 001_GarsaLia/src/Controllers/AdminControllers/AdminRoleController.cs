@@ -56,7 +56,7 @@ namespace GarsaLia.Controllers.AdminControllers
         }
 
         [HttpDelete]
-        public async Task<object> DeleteRole([Required] Guid roleId,[Required] string password)
+        public async Task<object> DeleteRole([Required] Guid roleId,[FromBody, Required] string password)
         {
             var identity = HttpContext.User.Identity as ClaimsIdentity;
             var userId = GetUserIdFromClaimsIdentity(identity);
