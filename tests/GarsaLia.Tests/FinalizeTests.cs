@@ -106,19 +106,38 @@ public class FinalizeTests
         Assert.Equal(HttpStatusCode.InternalServerError, status);
     }
 
-    [Fact]
-    public async Task Bulk_finalize_finalizes_every_case_and_csv_export_lists_them()
+    /// <summary>
+    /// The report's pages first or the cover letter first; the second case has a passenger with
+    /// no name.
+    /// </summary>
+    [Theory]
+    [InlineData(0, 1)]
+    [InlineData(1, 0)]
+    public async Task Bulk_finalize_finalizes_every_case_and_csv_export_lists_them(int reportSequence, int coverSequence)
     {
-        var (token, reportId, _, coverId, marketingId) = await Setup();
+        var (token, reportId, caseId, coverId, marketingId) = await Setup();
+        var (_, cases) = await _app.Get($"/api/file/view-report-by-id?reportId={reportId}", token);
+        Guid other = (Guid)cases["data"]["cases"].First(c => (Guid)c["id"] != caseId)["id"];
+        await _app.Post("/api/file/add-new-passengers", token, new { caseId = other, passenger = new { Age = "30" } });
         var (status, _) = await _app.Post("/api/file/finalize-bulk-cases", token, new object[]
         {
-            new { type = "report", id = reportId, qualificationType = "all", sequence = 0 },
-            new { type = "covertemplate", id = coverId, sequence = 1 },
+            new { type = "report", id = reportId, qualificationType = "all", sequence = reportSequence },
+            new { type = "covertemplate", id = coverId, sequence = coverSequence },
             new { type = "marketinglibrary", id = marketingId, sequence = 2 }
         });
         Assert.Equal(HttpStatusCode.OK, status);
         var links = await WaitForLinks($"/api/finalized-documents/download-bulk/{reportId}?type=case", token, 2);
         Assert.Equal(2, links.Count);
+        var passengers = await WaitForLinks($"/api/finalized-documents/download-bulk/{reportId}?type=passengers", token, 3);
+        Assert.Equal(new[] { "", "Pat One", "Sam Two" }, passengers.Select(x => (string)x["name"]).OrderBy(x => x));
+
+        // A filter that matches no case answers 404 and leaves the finalized report downloadable.
+        for (int i = 0; i < 50 && !(bool)(await _app.Get("/api/file", token)).body["data"]["files"].Single()["isDownloadable"]; i++)
+        {
+            await Task.Delay(200);
+        }
+        Assert.Equal(HttpStatusCode.NotFound, (await _app.Post("/api/file/finalize-bulk-cases", token, new object[] { new { type = "report", id = reportId, qualificationType = "qualified", sequence = 0 } })).status);
+        Assert.True((bool)(await _app.Get("/api/file", token)).body["data"]["files"].Single()["isDownloadable"]);
 
         Assert.Equal(HttpStatusCode.Unauthorized, (await _app.Get($"/api/finalized-documents/export-excell-data/{reportId}")).status);
         var (csvStatus, csv) = await _app.Get($"/api/finalized-documents/export-excell-data/{reportId}", token);

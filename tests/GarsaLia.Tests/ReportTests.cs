@@ -16,13 +16,18 @@ public class ReportTests
     [Fact]
     public async Task Upload_splits_report_into_cases_with_values_read_at_template_coordinates()
     {
-        var (token, reportId, _) = await _app.NewReport();
+        var (token, reportId, templateId) = await _app.NewReport();
         var (status, body) = await _app.Get($"/api/file/view-report-by-id?reportId={reportId}&pageSize=10", token);
         Assert.Equal(HttpStatusCode.OK, status);
         var cases = body["data"]["cases"].ToList();
         Assert.Equal(2, cases.Count);
         Assert.Contains(cases, c => ((string)c["clientName"]).Contains("John Smith") && ((string)c["caseNo"]).Contains("C-100") && (string)c["pages"] == "1-2");
         Assert.Contains(cases, c => ((string)c["clientName"]).Contains("Jane Doe") && (string)c["pages"] == "3-4");
+
+        // A case whose pages run past the end of the report is not stored as a partial case.
+        var truncated = AppFixture.Pdf(new[] { (400f, 20f, "PAGE 1 OF 3"), (100f, 80f, "MARY ROE") }, new[] { (400f, 20f, "PAGE 2 OF 3") });
+        var (refused, _) = await _app.Send(HttpMethod.Post, "/api/report", token, content: AppFixture.Form("Report", "short.pdf", truncated, ("PoliceTemplateId", templateId.ToString())));
+        Assert.Equal(HttpStatusCode.InternalServerError, refused);
     }
 
     [Fact]
@@ -115,6 +120,16 @@ public class ReportTests
         Assert.Equal("Walk In", (string)manual["clientName"]);
         var reader = new iTextSharp.text.pdf.PdfReader(await AppFixture.Download((string)(await _app.Get($"/api/file/{caseId}", token)).body["data"]["fileUrl"]));
         Assert.Equal(2, reader.NumberOfPages);
+
+        // Pages past the end of the report fail the job: the case is not marked done.
+        var (_, beyond) = await _app.Post("/api/file/add-mannual-case", token, new { reportId, startPage = 3, endPage = 9, caseData = new { Name = "Far Out" } });
+        var (_, next) = await _app.Post("/api/file/add-mannual-case", token, new { reportId, startPage = 1, endPage = 2, caseData = new { Name = "Near By" } });
+        for (int i = 0; i < 150 && (bool)(await _app.Get($"/api/file/{(Guid)next["data"]["id"]}", token)).body["data"]["case"]["isProcessing"]; i++)
+        {
+            await Task.Delay(200);
+        }
+        await Task.Delay(1000);
+        Assert.True((bool)(await _app.Get($"/api/file/{(Guid)beyond["data"]["id"]}", token)).body["data"]["case"]["isProcessing"]);
     }
 
     [Fact]

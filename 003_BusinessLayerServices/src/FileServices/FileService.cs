@@ -111,14 +111,6 @@ namespace BusinessLayer.Services.FileServices
                 qualificationType = flist.Where(x => x.type == "report").FirstOrDefault().qualificationType;
                 var getCases = await _fileRepo.GetCasePathsAsync(ReportId, qualificationType);
 
-                my_reports = await _context.Reports.Where(r => r.Id == ReportId).FirstOrDefaultAsync();
-                my_reports.IsDownloadable = false;
-                _context.Reports.Update(my_reports);
-                // This is saved before the empty-cases check, so a 404 reply still leaves
-                // IsDownloadable false with no job to reset it.
-                await _context.SaveChangesAsync();
-                _logger.LogInformation("1 - Report set to be processing");
-
                 // Check if any cases are found
                 if (getCases.Count == 0)
                 {
@@ -128,6 +120,12 @@ namespace BusinessLayer.Services.FileServices
                         Title = "Cases not found."
                     };
                 }
+
+                my_reports = await _context.Reports.Where(r => r.Id == ReportId).FirstOrDefaultAsync();
+                my_reports.IsDownloadable = false;
+                _context.Reports.Update(my_reports);
+                await _context.SaveChangesAsync();
+                _logger.LogInformation("1 - Report set to be processing");
 
                 // The reply is sent at once; merge and upload failures happen later in the job and
                 // never reach the caller.
@@ -174,6 +172,10 @@ namespace BusinessLayer.Services.FileServices
                     List<List<string>> PassengersPdfPathsList = new List<List<string>>();
                     List<string> PassengersCoverLetters = new List<string>();
                     string ttempCoverTemplatePath = string.Empty;
+                    for (int j = 0; j < passengersData.Count(); j++)
+                    {
+                        PassengersPdfPathsList.Add(new List<string>());
+                    }
 
                     // Items are visited by their sequence field from 0 to Count-1, so sequences
                     // must be unique and gap-free; a missing number makes FirstOrDefault return
@@ -186,14 +188,9 @@ namespace BusinessLayer.Services.FileServices
                         {
                             var tCasePath = await _objectStorageService.GetObject(c.FilePath, 30);
                             Pdfpaths.Add(tCasePath);
-                            for (int j = 0; j < passengersData.Count(); j++)
-                            {
-                                // One list per passenger is created only when a "report" item is
-                                // seen, so a cover template or insert placed earlier in the
-                                // sequence has no passenger list to join and
-                                // PassengersPdfPathsList[j] throws.
-                                PassengersPdfPathsList.Add(new List<string> { tCasePath });
-                            }
+                            // Each passenger's list exists before the items are visited, so the
+                            // case pages take their place in it whatever the sequence.
+                            PassengersPdfPathsList.ForEach(x => x.Add(tCasePath));
 
                         }
 
@@ -258,12 +255,13 @@ namespace BusinessLayer.Services.FileServices
                     string finalizedPath = _config["FilePaths:FinalizedCases"];
                     string finalizedcoverPath = _config["FilePaths:CoverTemplates"];
 
-                    int count = 0;
                     // Every MergePDFs, WriteTextOnPdf and SaveFinalizedCaseToServer failure is
                     // reported as the literal string "false", so any list holding that string is
                     // skipped here rather than merged.
                     foreach (var PassengersPdfPaths in PassengersPdfPathsList.Where(x => !x.Contains("false")))
                     {
+                        // The list's position is its passenger's, whatever was skipped before it.
+                        int count = PassengersPdfPathsList.IndexOf(PassengersPdfPaths);
                         string PassengermergedCasePath = await MergePDFs(PassengersPdfPaths, "Passenger-" + GenerateRandomNumber().ToString() + c.CaseName!);
                         string tPassengerPath = await SaveFinalizedCaseToServer(PassengermergedCasePath, finalizedPath, c.CaseName);
                         if (tPassengerPath != "false")
@@ -277,13 +275,10 @@ namespace BusinessLayer.Services.FileServices
                             {
                                 tCoverTemplatepath = await SaveFinalizedCaseToServer(path, finalizedcoverPath, c.CaseName);
                             }
-                            // Passenger data is indexed by count, which only advances on a
-                            // successful save, so a failed save shifts the next merged PDF onto
-                            // the previous passenger's name and data.
                             var passData = (Newtonsoft.Json.Linq.JObject)passengersData[count];
 
-                            await _fileRepo.AddPassenger(c, tPassengerPath, passData["Name"].Value<string>(), tCoverTemplatepath);
-                            count = count + 1;
+                            // A passenger with no "Name" is stored with an empty name.
+                            await _fileRepo.AddPassenger(c, tPassengerPath, passData["Name"]?.Value<string>() ?? string.Empty, tCoverTemplatepath);
                         }
                     }
 
@@ -490,11 +485,16 @@ namespace BusinessLayer.Services.FileServices
                 string finalizedPath = _config["FilePaths:FinalizedCases"];
                 string finalizedcoverPath = _config["FilePaths:CoverTemplates"];
 
-                int count = 0;
                 foreach (var PassengersPdfPaths in PassengersPdfPathsList.Where(x => !x.Contains("false")))
                 {
+                    // The list's position is its passenger's, whatever was skipped before it.
+                    int count = PassengersPdfPathsList.IndexOf(PassengersPdfPaths);
                     string PassengermergedCasePath = await MergePDFs(PassengersPdfPaths, "Passenger-" + GenerateRandomNumber().ToString() + myCase!.CaseName!);
                     string tPassengerPath = await SaveFinalizedCaseToServer(PassengermergedCasePath, finalizedPath, myCase.CaseName);
+                    if (tPassengerPath == "false")
+                    {
+                        continue;
+                    }
                     string tCoverTemplatepath = count < PassengersCoverLetters.Count ? PassengersCoverLetters[count] : string.Empty;
                     string savedCoverTemplate = string.Empty;
                     if (!string.IsNullOrEmpty(tCoverTemplatepath))
@@ -502,8 +502,6 @@ namespace BusinessLayer.Services.FileServices
                         savedCoverTemplate = await SaveFinalizedCaseToServer(tCoverTemplatepath, finalizedcoverPath, myCase.CaseName);
                     }
 
-                    // Passenger data is indexed by list position; a list skipped for holding
-                    // "false" shifts the later names by one.
                     var passData = (Newtonsoft.Json.Linq.JObject)passengersData[count];
                     string pname = string.Empty;
                     // A missing or non-string "Name" stores the passenger with an empty name
@@ -518,7 +516,6 @@ namespace BusinessLayer.Services.FileServices
                         pname = string.Empty;
                     }
                     await _fileRepo.AddPassenger(myCase, tPassengerPath, pname, savedCoverTemplate);
-                    count = count + 1;
 
                 }
                 var mergePath = await MergePDFs(Pdfpaths, "Case-" + GenerateRandomNumber().ToString() + myCase!.CaseName!);
@@ -652,15 +649,14 @@ namespace BusinessLayer.Services.FileServices
 
                                                 if (coordinate.PlaceHolder.Name.ToLower() == "name")
                                                 {
-                                                    var val = extractedData[coordinate.PlaceHolder.Name].Value<string>().Trim();
-
                                                     // Later "name" instances get a trailing comma and
                                                     // skip the shared code below, so the value is
-                                                    // written only once per box.
-                                                    val = val + ",";
-
+                                                    // written only once per box; a missing value
+                                                    // leaves the box blank.
                                                     try
                                                     {
+                                                        var val = extractedData[coordinate.PlaceHolder.Name].Value<string>().Trim();
+                                                        val = val + ",";
                                                         column.AddText(new Phrase(val, font));
                                                     }
                                                     catch (Exception ex)
@@ -756,12 +752,13 @@ namespace BusinessLayer.Services.FileServices
         /// </summary>
         public async System.Threading.Tasks.Task<string> MergePDFs(List<string> inputPdfPaths, string caseName)
         {
+            string tempFileName = string.Empty;
             try
             {
                 string tempPath = System.IO.Path.GetTempPath();
                 // GetFileName strips any directory parts from the case name, so the file always
                 // stays in the temp folder.
-                string tempFileName = System.IO.Path.Combine(tempPath, System.IO.Path.GetFileName(caseName ?? ""));
+                tempFileName = System.IO.Path.Combine(tempPath, System.IO.Path.GetFileName(caseName ?? ""));
                 Console.WriteLine(tempPath);
                 Console.WriteLine(tempFileName);
                 using System.IO.FileStream outputStream = new System.IO.FileStream(tempFileName, FileMode.Create);
@@ -774,7 +771,7 @@ namespace BusinessLayer.Services.FileServices
                 // too.
                 foreach (string path in inputPdfPaths.Where(x => !x.Contains("false")))
                 {
-                    PdfReader reader = new PdfReader(path);
+                    using PdfReader reader = new PdfReader(path);
 
                     for (int pageNumber = 1; pageNumber <= reader.NumberOfPages; pageNumber++)
                     {
@@ -789,6 +786,8 @@ namespace BusinessLayer.Services.FileServices
             catch (Exception ex)
             {
                 Console.WriteLine("exception in Merged Pdf " + ex.Message);
+                if (System.IO.File.Exists(tempFileName))
+                    System.IO.File.Delete(tempFileName);
                 return "false";
             }
         }
@@ -881,8 +880,8 @@ namespace BusinessLayer.Services.FileServices
         }
 
         /// <summary>
-        /// On any failure this returns quietly and the case stays in processing; only a successful
-        /// upload clears IsProcessing.
+        /// On any failure the job fails, so Hangfire logs and retries it, and the case stays in
+        /// processing; only a successful upload clears IsProcessing.
         /// </summary>
         public async Task SaveCase(string filePath, int startPage, int endPage, string reportName, string caseName, List<GarsaLia.Models.Coordinate> coordinates, int caseCounter, System.Guid caseId)
         {
@@ -924,7 +923,7 @@ namespace BusinessLayer.Services.FileServices
             }
             catch (Exception ex)
             {
-                return;
+                throw;
             }
             finally
             {
@@ -943,8 +942,8 @@ namespace BusinessLayer.Services.FileServices
             }
         }
         /// <summary>
-        /// StartPage and EndPage are 1-based and inclusive; on any error, such as an out-of-range
-        /// page, the exception is suppressed and a partial or empty stream is returned.
+        /// StartPage and EndPage are 1-based and inclusive; an error, such as an out-of-range
+        /// page, is thrown to the caller rather than returning a partial or empty stream.
         /// </summary>
         private MemoryStream ExtractPdfPages(string filePath, int startPage, int endPage)
         {
@@ -970,7 +969,7 @@ namespace BusinessLayer.Services.FileServices
             }
             catch (Exception ex)
             {
-                // suppress
+                throw;
             }
             return outputStream;
         }

@@ -81,21 +81,21 @@ namespace BusinessLayer.Services.ReportService
                                 csv.WriteField(report.GeneratedAt.ToString("yyyy-MM-dd HH:mm:ss"));
 
                                 // ViewDashboardStats Data info
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UploadedFiles.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.TotalPages.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.ExtractedAutomatically.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.ExtractedManually.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UploadedCasesCount.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.VerifiedCases.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UnVerifiedCases.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.Qualified.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UnQualified.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.StandBy.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.FinalizedDocumentCount.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.Converted.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.PoliceReportsCount.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.CoverTemplateCount.ToString("N0"));
-                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.MarketingLibraryCount.ToString("N0"));
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UploadedFiles.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.TotalPages.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.ExtractedAutomatically.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.ExtractedManually.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UploadedCasesCount.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.VerifiedCases.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UnVerifiedCases.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.Qualified.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.UnQualified.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.StandBy.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.FinalizedDocumentCount.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.Converted.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.PoliceReportsCount.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.CoverTemplateCount.ToString());
+                                csv.WriteField(report.ViewDashboardStats.DashboardDataCounts.MarketingLibraryCount.ToString());
 
                                 // Move to next row
                                 csv.NextRecord();
@@ -137,7 +137,7 @@ namespace BusinessLayer.Services.ReportService
                                     csv.WriteRecord(new
                                     {
                                         Column1 = report.FirmName,
-                                        Column2 = stat.FirstName + stat.LastName,
+                                        Column2 = stat.FirstName + " " + stat.LastName,
                                         Column3 = stat.PoliceTemplateCount,
                                         Column4 = stat.CoverTemplateCount,
                                         Column5 = stat.MarketingLibraryCount,

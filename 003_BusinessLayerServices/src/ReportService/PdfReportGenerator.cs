@@ -98,6 +98,7 @@ namespace BusinessLayer.Services.ReportService
                             table.AddCell(CreateStatusCell("Blocked Firms", reports.FirstOrDefault()?.ViewDashboardStats?.BlockedSubscribers.ToString() ?? "", ColorConstants.GRAY, 28, 8));
                             table.AddCell(CreateStatusCell("Expired Firms", reports.FirstOrDefault()?.ViewDashboardStats?.ExpiredSubscribers.ToString() ?? "", ColorConstants.GRAY, 28, 8));
                             table.AddCell(CreateStatusCell("Renewed Firms", reports.FirstOrDefault()?.ViewDashboardStats?.RenewedSubscribers.ToString() ?? "", ColorConstants.GRAY, 28, 8));
+                            doc.Add(table);
 
                             // Every firm section dereferences report.ViewDashboardStats. A report
                             // without it throws, and the catch turns that into an empty result for
@@ -309,8 +310,7 @@ namespace BusinessLayer.Services.ReportService
 
             foreach (var subscriberStat in subscriberStats)
             {
-                // First and last names are joined with no separator between them.
-                graphTable.AddHeaderCell(new Cell().Add(new Paragraph(subscriberStat.FirstName + subscriberStat.LastName))
+                graphTable.AddHeaderCell(new Cell().Add(new Paragraph(subscriberStat.FirstName + " " + subscriberStat.LastName))
                     .SetBackgroundColor(ColorConstants.LIGHT_GRAY)
                     .SetFontSize(12)
                     .SimulateBold());
@@ -318,11 +318,9 @@ namespace BusinessLayer.Services.ReportService
 
             for (int i = 0; i < categories.Length; i++)
             {
-                // Each category's bars sit in their own nested table, with the same column count
-                // as the header, so every bar lines up under its subscriber.
-                var rowTable = new Table(subscriberStats.Count + 1).SetWidth(UnitValue.CreatePercentValue(100));
-
-                rowTable.AddCell(new Cell().Add(new Paragraph(categories[i]))
+                // Each category is one row of the graph table, its bars in the subscribers'
+                // columns, so every bar lines up under its subscriber.
+                graphTable.AddCell(new Cell().Add(new Paragraph(categories[i]))
                     .SetBackgroundColor(ColorConstants.BLUE)
                     .SetFontSize(10)
                     .SimulateBold());
@@ -346,10 +344,8 @@ namespace BusinessLayer.Services.ReportService
                         .SetBackgroundColor(colors[i])
                         .SetHeight(10 * value)
                         .SetBorder(iText.Layout.Borders.Border.NO_BORDER);
-                    rowTable.AddCell(barCell);
+                    graphTable.AddCell(barCell);
                 }
-
-                graphTable.AddCell(new Cell().Add(rowTable));
             }
 
             doc.Add(graphTable);

@@ -19,6 +19,7 @@ namespace BusinessLayer.Services.ReportService
     public class ReportService : IReportService
     {
         private static bool _isPythonInitialized = false;
+        private static readonly object _pythonLock = new object();
         private readonly IReportRepository _reportRepository;
         private readonly IConfiguration _configuration;
         private readonly IObjectStorageService _objectStorageService;
@@ -105,14 +106,19 @@ namespace BusinessLayer.Services.ReportService
             uploadReportDto.uploadCaseDtos = new List<UploadReportDto.UploadCaseDto>();
 
             // Initialize Python Runtime
-            // The engine starts once for the program: it cannot start again after a shutdown, and
-            // each upload then takes the interpreter lock on its own thread.
-            InitializePythonRunTime();
-            if (!PythonEngine.IsInitialized)
+            // The engine starts once for the program, under a lock so that two first uploads don't
+            // both start it: it cannot start again after a shutdown, and each upload then takes
+            // the interpreter lock on its own thread.
+            lock (_pythonLock)
             {
-                PythonEngine.Initialize();
-                PythonEngine.BeginAllowThreads();
+                InitializePythonRunTime();
+                if (!PythonEngine.IsInitialized)
+                {
+                    PythonEngine.Initialize();
+                    PythonEngine.BeginAllowThreads();
+                }
             }
+            string tempFilePath = string.Empty;
             try
             {
                 using (Py.GIL())
@@ -121,7 +127,7 @@ namespace BusinessLayer.Services.ReportService
                     dynamic fitz = Py.Import("fitz");
 
                     // Copy the Report into Server for Processing
-                    string tempFilePath = Path.GetTempFileName();
+                    tempFilePath = Path.GetTempFileName();
                     using (var fileStream = new FileStream(tempFilePath, FileMode.Create))
                     {
                         uploadReportDto.Report.CopyTo(fileStream);
@@ -153,7 +159,9 @@ namespace BusinessLayer.Services.ReportService
                                         var start = pageNumber + 1;
                                         var end = pageNumber + totalDocumentPages;
                                         singleCaseObj.Pages = $"{start}-{end}";
-                                        SaveCase(tempFilePath, start, end, fileName, singleCaseObj, coordinates);
+                                        // Waited for here, not awaited: the interpreter lock
+                                        // belongs to this thread.
+                                        SaveCase(tempFilePath, start, end, fileName, singleCaseObj, coordinates).GetAwaiter().GetResult();
                                         uploadReportDto.uploadCaseDtos.Add(singleCaseObj);
                                         totalCases++;
                                         casePageOffset = 0; // Reset the offset
@@ -189,6 +197,7 @@ namespace BusinessLayer.Services.ReportService
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                RemoveFileFromServer(tempFilePath);
                 return new ResponseType { StatusCode = 500, Title = ex.Message };
             }
         }
@@ -215,7 +224,7 @@ namespace BusinessLayer.Services.ReportService
             return new string(chars);
         }
 
-        private async void SaveCase(string filePath, int startPage, int endPage, string reportName, UploadReportDto.UploadCaseDto caseObj, List<Coordinate> coordinates)
+        private async Task SaveCase(string filePath, int startPage, int endPage, string reportName, UploadReportDto.UploadCaseDto caseObj, List<Coordinate> coordinates)
         {
             // Assign Case No
             CasesCounter++;
@@ -272,12 +281,17 @@ namespace BusinessLayer.Services.ReportService
                         ContentType = "application/pdf"
                     };
 
-                    await _objectStorageService.CreateObject(saveLocationPath, imageFile, casename);
+                    dynamic res = await _objectStorageService.CreateObject(saveLocationPath, imageFile, casename);
+                    if (res.StatusCode == 500)
+                    {
+                        throw new Exception(res.Message);
+                    }
                 } 
 
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -319,6 +333,7 @@ namespace BusinessLayer.Services.ReportService
             }
             catch (Exception)
             {
+                throw;
             }
             return outputPdfStream;
         }
@@ -332,30 +347,35 @@ namespace BusinessLayer.Services.ReportService
             string extractedText = "";
 
             dynamic pdfDocument = fitz.fitz.open(pdfPath);
-            dynamic pageObj = pdfDocument[_pageNo];
-            float pageWidth = pageObj.mediabox[2];
-            float pageHeight = pageObj.mediabox[3];
-
-            float x1_Dash = (x1 / canvas_width) * pageWidth;
-            float y1_Dash = (y1 / canvas_height) * pageHeight;
-            float x2_Dash = (x2 / canvas_width) * pageWidth;
-            float y2_Dash = (y2 / canvas_height) * pageHeight;
-
-            foreach (dynamic word in pageObj.get_text("words"))
+            try
             {
-                float x0 = word[0];
-                float bottom = word[1];
+                dynamic pageObj = pdfDocument[_pageNo];
+                float pageWidth = pageObj.mediabox[2];
+                float pageHeight = pageObj.mediabox[3];
 
-                if (x1_Dash <= x0 && x0 <= x2_Dash && y1_Dash <= bottom && bottom <= y2_Dash)
+                float x1_Dash = (x1 / canvas_width) * pageWidth;
+                float y1_Dash = (y1 / canvas_height) * pageHeight;
+                float x2_Dash = (x2 / canvas_width) * pageWidth;
+                float y2_Dash = (y2 / canvas_height) * pageHeight;
+
+                foreach (dynamic word in pageObj.get_text("words"))
                 {
-                    extractedText += word[4] + ' ';
+                    float x0 = word[0];
+                    float bottom = word[1];
+
+                    if (x1_Dash <= x0 && x0 <= x2_Dash && y1_Dash <= bottom && bottom <= y2_Dash)
+                    {
+                        extractedText += word[4] + ' ';
+                    }
                 }
             }
-
-            if (pdfDocument != null)
+            finally
             {
-                pdfDocument.close();
-                pdfDocument.Dispose();
+                if (pdfDocument != null)
+                {
+                    pdfDocument.close();
+                    pdfDocument.Dispose();
+                }
             }
 
             return extractedText;

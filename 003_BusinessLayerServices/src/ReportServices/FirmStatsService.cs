@@ -66,7 +66,7 @@ namespace BusinessLayer.Services.ReportServices
                     Value = subscriber.FinalizedDocumentsCount,
                     FillColor = palette.GetColor(3)
                 });
-                index+=2;
+                index++;
             }
             // Add bars to the plot
             myPlot.Add.Bars(bars);
