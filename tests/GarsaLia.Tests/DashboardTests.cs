@@ -1,4 +1,7 @@
+using System.Globalization;
 using System.Net;
+using GarsaLia.Models.PrmsPrmsDbContext;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 
 namespace GarsaLia.Tests;
@@ -61,9 +64,21 @@ public class DashboardTests
         var (_, firmId) = await FirmWithData();
         string admin = await _app.AdminToken();
         await _app.Put($"/api/admin/subscriber/update-subscriber-package?type=Monthly&days=30&userId={firmId}", admin);
+        await _app.Put($"/api/admin/subscriber/update-subscriber-package?type=Monthly&days=30&userId={firmId}", admin);
+        // The two payments dated in March and April of a year no other test pays in.
+        using (var scope = _app.Factory.Services.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<PrmsDbContext>();
+            var payments = db.Payments.Where(x => x.UserId == firmId).OrderBy(x => x.CreatedAt).ToList();
+            payments[0].CreatedAt = new DateTime(2025, 3, 10);
+            payments[1].CreatedAt = new DateTime(2025, 4, 10);
+            db.SaveChanges();
+        }
         var (status, body) = await _app.Get($"/api/admin/dashboard?organization={firmId}", admin);
         Assert.Equal(HttpStatusCode.OK, status);
         var data = body["data"];
+        var months = CultureInfo.CurrentCulture.DateTimeFormat;
+        Assert.Equal(new[] { months.GetMonthName(3), months.GetMonthName(4) }, data["revenueStats"].Where(x => (int)x["year"] == 2025).Select(x => (string)x["month"]));
         Assert.True((int)data["activeSubscribers"] >= 1);
         Assert.Contains(data["organizations"], x => (Guid)x["id"] == firmId);
         Assert.NotNull(data["revenueStats"].ToObject<object>());

@@ -165,7 +165,7 @@ public class ReportTests
     [Fact]
     public async Task Search_finds_cases_by_each_filter()
     {
-        var (token, reportId, _) = await _app.NewReport();
+        var (token, reportId, templateId) = await _app.NewReport();
         Guid caseId = await CaseId(token, reportId, "C-100");
         await _app.Put($"/api/file/verify-case/{caseId}", token);
         await _app.Put($"/api/file/qualify-case/{caseId}?status=Qualified&message=ok", token);
@@ -181,6 +181,16 @@ public class ReportTests
         Assert.Equal(new[] { caseId }, await Search("qualificationStatus=qualified"));
         Assert.Equal(new[] { caseId }, await Search("verificationStatus=VERIFIED"));
         Assert.Empty(await Search("clientName=nobody"));
+
+        // Pages of one follow the accident date across pages, the newer report's case first.
+        var (_, newer) = await _app.Send(HttpMethod.Post, "/api/report", token, content: AppFixture.Form("Report", "later.pdf", AppFixture.CasePdf(("MARY ROE", "C-300")), ("PoliceTemplateId", templateId.ToString())));
+        var paged = new List<Guid>();
+        for (int page = 0; page < 3; page++)
+        {
+            paged.AddRange(await Search($"pageNo={page}&pageSize=1"));
+        }
+        Assert.Equal((Guid)newer["data"]["cases"][0]["id"], paged[0]);
+        Assert.Equal(3, paged.Distinct().Count());
     }
 
     [Fact]

@@ -41,11 +41,12 @@ namespace DataLayer.Repository.PoliceTemplateRepo
                     policeTemplate.LogoPath = "";
                     _context.PoliceTemplates.Add(policeTemplate);
                     await _context.SaveChangesAsync();
-                    transaction.Commit();
                     var PId = policeTemplate.Id;
                     var NewPoliceTemplate = await _context.PoliceTemplates.Where(x => x.Id == PId).FirstOrDefaultAsync();
                     NewPoliceTemplate.FilePath = await _objectStorageService.GetObject(NewPoliceTemplate.FilePath, 30);
                     NewPoliceTemplate.LogoPath = "";
+                    // Committed once the link is signed, so a failure above rolls the template back.
+                    transaction.Commit();
 
                     return new ResponseType
                     {
@@ -89,7 +90,7 @@ namespace DataLayer.Repository.PoliceTemplateRepo
                         if (getCurrentUser.ParentId.HasValue)
                         {
                              parentAndChildrens = await _context.Users
-                                .Where(x => x.Id == getCurrentUser.ParentId)
+                                .Where(x => x.Id == getCurrentUser.ParentId || x.ParentId == getCurrentUser.ParentId)
                                 .Include(u => u.Children)
                                 .Select(x => x.Id)
                                 .ToListAsync();
@@ -97,7 +98,7 @@ namespace DataLayer.Repository.PoliceTemplateRepo
                         else
                         {
                             parentAndChildrens = await _context.Users
-                                .Where(x => x.Id == userId)
+                                .Where(x => x.Id == userId || x.ParentId == userId)
                                 .Include(u => u.Children)
                                 .Select(x => x.Id)
                                 .ToListAsync();

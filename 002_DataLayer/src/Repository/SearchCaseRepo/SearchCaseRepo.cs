@@ -123,7 +123,9 @@ namespace DataLayer.Repository.SearchCaseRepo
 
 
 
-                var results = await query.Skip(skipRecords).Take(pageSize).ToListAsync();
+                // Ordered before paging, newest accident date first and the case id settling equal
+                // dates, so the pages neither repeat nor miss a case.
+                var results = await query.OrderByDescending(x => x.AccidentDate).ThenBy(x => x.CaseId).Skip(skipRecords).Take(pageSize).ToListAsync();
 
                 // An empty page, including a page number past the end, returns 404 instead of an
                 // empty list.

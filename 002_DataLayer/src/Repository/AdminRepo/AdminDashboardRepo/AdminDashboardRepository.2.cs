@@ -59,9 +59,11 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
             }
 
             // The filters above run in the database. Grouping and the culture-dependent month
-            // names run in memory.
+            // names run in memory; rows are ordered by month number, before the names are made.
             var groupedQuery = q.AsEnumerable()
         .GroupBy(p => new { p.CreatedAt.Year, p.CreatedAt.Month })
+        .OrderBy(g => g.Key.Year)
+        .ThenBy(g => g.Key.Month)
         .Select(g => new ViewRevenueStats
         {
             Year = g.Key.Year,
@@ -69,8 +71,6 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
             ActualRevenue = g.Sum(p => p.Amount),
             ExpectedRevenue = CalculateExpectedRevenue(g.Key.Year, g.Key.Month)
         })
-        .OrderBy(r => r.Year)
-        .ThenBy(r => r.Month)
         .ToList();
 
             return groupedQuery;

@@ -86,11 +86,12 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                     break;
 
                 case "lastweek":
-                    // DayOfWeek counts from Sunday as 0. On a Wednesday (3) this gives today minus
-                    // 9, the Monday before, and lastWeekEnd gives today minus 3, the Sunday just
-                    // gone.
-                    var lastWeekStart = today.AddDays(-(int)today.DayOfWeek - 6); // Start of last week (Monday)
-                    var lastWeekEnd = today.AddDays(-(int)today.DayOfWeek);       // End of last week (Sunday)
+                    // DayOfWeek counts from Sunday as 0, so (DayOfWeek + 6) % 7 is the days since
+                    // Monday. On a Wednesday (3) this gives today minus 9, the Monday before, and
+                    // lastWeekEnd gives today minus 3, the Sunday just gone; on a Sunday, today
+                    // minus 13 and today minus 7.
+                    var lastWeekStart = today.AddDays(-((int)today.DayOfWeek + 6) % 7 - 7); // Start of last week (Monday)
+                    var lastWeekEnd = today.AddDays(-((int)today.DayOfWeek + 6) % 7 - 1);   // End of last week (Sunday)
                     viewCountryStats = Users.Where(x => x.CreatedAt.Date >= lastWeekStart && x.CreatedAt.Date <= lastWeekEnd).GroupBy(user => user.Country).Select(group => new ViewCountryStats
                                          {
                                              Country = group.Key, // Get the Country name (the key of the group)

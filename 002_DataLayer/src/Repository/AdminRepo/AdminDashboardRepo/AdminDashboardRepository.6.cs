@@ -71,20 +71,21 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                 _ => (DateTime?)null
             };
 
-            // Today has no end date here, so its "to" is null and the date filter is skipped for
-            // it; only filters with both ends limit the query.
+            // Each filter has an end as well, which takes in the whole of its last day; only
+            // filters with both ends limit the query.
             var to = filterBy switch
             {
+                ((int)DateFilters.Today) => DateTime.Today.AddDays(1).AddTicks(-1),
                 ((int)DateFilters.Yesterday) => DateTime.Today,
                 ((int)DateFilters.CurrentWeek) => CalculateDates().currentWeekStart.AddDays(7),
                 ((int)DateFilters.CurrentMonth)
-                    => CalculateDates().currentMonthStart.AddMonths(1).AddDays(-1),
+                    => CalculateDates().currentMonthStart.AddMonths(1).AddTicks(-1),
                 ((int)DateFilters.CurrentQuarter) => CalculateDates().currentQuarterEnd,
-                ((int)DateFilters.CurrentYear) => CalculateDates().currentYearEnd,
-                ((int)DateFilters.LastWeek) => CalculateDates().lastWeekEndDate,
-                ((int)DateFilters.LastMonth) => CalculateDates().previousMonthEndDate,
+                ((int)DateFilters.CurrentYear) => CalculateDates().currentYearEnd.AddDays(1).AddTicks(-1),
+                ((int)DateFilters.LastWeek) => CalculateDates().lastWeekEndDate.AddDays(1).AddTicks(-1),
+                ((int)DateFilters.LastMonth) => CalculateDates().previousMonthEndDate.AddDays(1).AddTicks(-1),
                 ((int)DateFilters.LastQuarter) => CalculateDates().previousQuarterEnd,
-                ((int)DateFilters.LastYear) => CalculateDates().last_Year_EndDate,
+                ((int)DateFilters.LastYear) => CalculateDates().last_Year_EndDate.AddDays(1).AddTicks(-1),
                 _ => (DateTime?)null
             };
             IQueryable<DashboardReport> query = _context.DashboardReports;
@@ -106,10 +107,12 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                 );
             }
             // Skip and Take run before Select, so a page holds up to pageSize reports after
-            // filtering; pageNo counts from 0, so pageNo 2 with pageSize 10 skips 20 rows. No
-            // OrderBy is applied, so the order across pages is whatever the database returns.
+            // filtering; pageNo counts from 0, so pageNo 2 with pageSize 10 skips 20 rows. Pages
+            // run from the newest report, the id settling equal times.
             var results = await query
                 .Include(r => r.Firms)
+                .OrderByDescending(r => r.GeneratedAt)
+                .ThenBy(r => r.Id)
                 .Skip(pageNo * pageSize)
                 .Take(pageSize)
                 .Select(r => new

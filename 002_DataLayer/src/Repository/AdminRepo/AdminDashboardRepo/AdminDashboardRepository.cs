@@ -72,9 +72,8 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
             }
             catch (Exception)
             {
-                // Any exception yields an empty stats object, so DashboardStats still answers 200
-                // with empty data.
-                return new ViewDashboardStats();
+                // DashboardStats answers a failure with 500 and its message.
+                throw;
             }
         }
         
@@ -125,7 +124,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
             DateTime last_Year_StartDate, DateTime last_Year_EndDate) CalculateDates()
         {
             var today = DateTime.UtcNow.Date;
-            var lastWeekEndDate = today.AddDays(-(int)today.DayOfWeek);
+            var lastWeekEndDate = today.AddDays(-((int)today.DayOfWeek + 6) % 7 - 1);
             var currentQuarterStart = new DateTime(today.Year, (today.Month - 1) / 3 * 3 + 1, 1);
             var currentMonthStart = new DateTime(today.Year, today.Month, 1);
             return (
