@@ -360,8 +360,8 @@ namespace BusinessLayer.Services.FileServices
             }
         }
         /// <summary>
-        /// Unlike the bulk job, each item type here can create the per-passenger lists if none
-        /// exist yet, so the "case" item need not come first in the sequence.
+        /// Each item type here can create the per-passenger lists if none exist yet, so, as in
+        /// the bulk job, the "case" item need not come first in the sequence.
         /// </summary>
         public async Task ProcessFinalizeTaskJob(System.Collections.Generic.List<DataLayer.Dtos.FileDto.FinalizeCaseDtos.FinalizeCaseDto2> finalizeCaseDto)
         {
