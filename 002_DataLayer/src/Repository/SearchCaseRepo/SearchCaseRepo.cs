@@ -142,7 +142,7 @@ namespace DataLayer.Repository.SearchCaseRepo
                             pageNo,
                             totalCount,
                             totalPages,
-                            results = results.OrderByDescending(x=>x.AccidentDate),
+                            results,
                         }
                     };
                 }

@@ -86,12 +86,10 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                     break;
 
                 case "lastweek":
-                    // DayOfWeek counts from Sunday as 0, so (DayOfWeek + 6) % 7 is the days since
-                    // Monday. On a Wednesday (3) this gives today minus 9, the Monday before, and
-                    // lastWeekEnd gives today minus 3, the Sunday just gone; on a Sunday, today
-                    // minus 13 and today minus 7.
-                    var lastWeekStart = today.AddDays(-((int)today.DayOfWeek + 6) % 7 - 7); // Start of last week (Monday)
-                    var lastWeekEnd = today.AddDays(-((int)today.DayOfWeek + 6) % 7 - 1);   // End of last week (Sunday)
+                    // The week before this one, Monday to Sunday, as CalculateDates gives it. On a
+                    // Wednesday this is today minus 9 to today minus 3.
+                    var lastWeekStart = CalculateDates().lastWeekStartDate; // Start of last week (Monday)
+                    var lastWeekEnd = CalculateDates().lastWeekEndDate;     // End of last week (Sunday)
                     viewCountryStats = Users.Where(x => x.CreatedAt.Date >= lastWeekStart && x.CreatedAt.Date <= lastWeekEnd).GroupBy(user => user.Country).Select(group => new ViewCountryStats
                                          {
                                              Country = group.Key, // Get the Country name (the key of the group)

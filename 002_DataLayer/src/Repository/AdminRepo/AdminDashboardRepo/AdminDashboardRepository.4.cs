@@ -149,13 +149,10 @@ public partial class AdminDashboardRepository : IAdminDashboardRepository
                     .ToList();
                 break;
             case "lastweek":
-                // DayOfWeek counts Sunday as 0, so (DayOfWeek + 6) % 7 is the days since Monday;
-                // the end is the Sunday before this week's Monday and the start is the Monday six
-                // days before it. On a Wednesday (3), the end is today-3 and the start is today-9.
-                // On a Sunday (0), the range is today-13 through today-7.
-                var today1 = DateTime.UtcNow.Date;
-                var lastWeekStartDate = today1.AddDays(-((int)today1.DayOfWeek + 6) % 7 - 7);
-                var lastWeekEndDate = today1.AddDays(-((int)today1.DayOfWeek + 6) % 7 - 1);
+                // The week before this one, Monday to Sunday, as CalculateDates gives it. On a
+                // Wednesday, the end is today-3 and the start is today-9.
+                var lastWeekStartDate = CalculateDates().lastWeekStartDate;
+                var lastWeekEndDate = CalculateDates().lastWeekEndDate;
 
                 subscriberStats = users
                     .Where(x => x.CreatedAt.Date >= lastWeekStartDate && x.CreatedAt.Date <= lastWeekEndDate)

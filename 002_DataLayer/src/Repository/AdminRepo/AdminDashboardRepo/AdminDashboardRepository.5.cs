@@ -90,12 +90,10 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                     break;
                 case "lastweek":
                     {
-                        // DayOfWeek counts Sunday as 0, so (DayOfWeek + 6) % 7 is the days since
-                        // Monday and the window runs Monday to Sunday of the week before. On a
-                        // Wednesday (3) it runs from today−9 to today−3. On a Sunday (0) it runs
-                        // from today−13 to today−7.
-                        var lastWeekStartDate = currentDate.AddDays(-((int)currentDate.DayOfWeek + 6) % 7 - 7);
-                        var lastWeekEndDate = currentDate.AddDays(-((int)currentDate.DayOfWeek + 6) % 7 - 1);
+                        // The week before this one, Monday to Sunday, as CalculateDates gives it.
+                        // On a Wednesday it runs from today−9 to today−3.
+                        var lastWeekStartDate = CalculateDates().lastWeekStartDate;
+                        var lastWeekEndDate = CalculateDates().lastWeekEndDate;
                         activeSubscribers = initialSub.Count(x => x.Status == UserStatuses.Active && (x.CreatedAt.Date >= lastWeekStartDate && x.CreatedAt.Date <= lastWeekEndDate));
                         blockedSubscribers = initialSub.Count(x => x.Status == UserStatuses.Blocked && (x.CreatedAt.Date >= lastWeekStartDate && x.CreatedAt.Date <= lastWeekEndDate));
                         expiredSubscribers = initialSub.Count(x => x.payments != null && x.payments.OrderByDescending(c=> c.CreatedAt).FirstOrDefault().EndDate < DateTime.UtcNow && (x.CreatedAt.Date >= lastWeekStartDate && x.CreatedAt.Date <= lastWeekEndDate));

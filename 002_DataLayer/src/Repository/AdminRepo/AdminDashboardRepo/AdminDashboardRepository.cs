@@ -124,6 +124,8 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
             DateTime last_Year_StartDate, DateTime last_Year_EndDate) CalculateDates()
         {
             var today = DateTime.UtcNow.Date;
+            // DayOfWeek counts Sunday as 0, so (DayOfWeek + 6) % 7 is the days since Monday and
+            // last week ends the day before this week's Monday, on a Sunday too.
             var lastWeekEndDate = today.AddDays(-((int)today.DayOfWeek + 6) % 7 - 1);
             var currentQuarterStart = new DateTime(today.Year, (today.Month - 1) / 3 * 3 + 1, 1);
             var currentMonthStart = new DateTime(today.Year, today.Month, 1);
