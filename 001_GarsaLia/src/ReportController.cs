@@ -34,16 +34,16 @@ namespace GarsaLia
     [Route("api/report")]
     public class ReportController : ControllerBase
     {
-        private readonly IReportService _reporService;
+        private readonly IReportService _reportService;
 		private readonly IConfiguration _configuration;
         private readonly PrmsDbContext _context;
         private readonly DataLayer.Utils.ObjectStorage.IObjectStorageService _objectStorageService;
-        public ReportController(IReportService reporService,
+        public ReportController(IReportService reportService,
 			IConfiguration configuration,
 			IObjectStorageService objectStorageService,
 			PrmsDbContext context)
         {
-            this._reporService = reporService;
+            this._reportService = reportService;
 			this._configuration = configuration;
             this._objectStorageService = objectStorageService;
             this._context = context;
@@ -56,12 +56,12 @@ namespace GarsaLia
 			var identity = HttpContext.User.Identity as ClaimsIdentity;
 			Guid user_id = GetUserIdFromClaimsIdentity(identity);
 
-			if (!(_reporService.IsPdfFile(uploadReportDto.Report)))
+			if (!(_reportService.IsPdfFile(uploadReportDto.Report)))
 			{
 				return StatusCode(409, new ResponseType() { StatusCode = 409, Title = "Please upload a PDF file." });
 			}
-			ResponseType _respnse = await _reporService.UploadReport(uploadReportDto, report_path, user_id);
-			return StatusCode(_respnse.StatusCode, _respnse);
+			ResponseType _response = await _reportService.UploadReport(uploadReportDto, report_path, user_id);
+			return StatusCode(_response.StatusCode, _response);
 		}
 
 
@@ -70,14 +70,14 @@ namespace GarsaLia
 		{
 			var identity = HttpContext.User.Identity as ClaimsIdentity;
 			Guid user_id = GetUserIdFromClaimsIdentity(identity);
-			var _response = await _reporService.Avoid(dto, user_id);
+			var _response = await _reportService.Avoid(dto, user_id);
 			return StatusCode(_response.StatusCode, _response);
 		}
 
 		[HttpPut("Cancel")]
 		public async Task<object> Cancel(Guid ReportId)
 		{
-			var _response = await _reporService.Cancel(ReportId);
+			var _response = await _reportService.Cancel(ReportId);
 			return StatusCode(_response.StatusCode, _response);
 		}
 
@@ -108,9 +108,7 @@ namespace GarsaLia
 				var pdfData = await client.GetByteArrayAsync(pdfFilePath);
 
 
-                byte[] byteArray = pdfData;
-               
-                 using PdfLoadedDocument loadedDocument = new PdfLoadedDocument(byteArray);
+                 using PdfLoadedDocument loadedDocument = new PdfLoadedDocument(pdfData);
                 PdfFont font = new PdfStandardFont(PdfFontFamily.Helvetica, 15);
 
                 for (int i = 0; i < 5 && i < loadedDocument.Pages.Count; i++)

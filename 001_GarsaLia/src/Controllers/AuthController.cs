@@ -55,7 +55,7 @@ namespace GarsaLia.Controllers
 			}
             catch(Exception ex)
 			{
-                _logger.LogError(ex.Message, Array.Empty<object>());
+                _logger.LogError(ex.Message);
                 
                 var errRes = new ResponseType();
                 errRes.StatusCode = 500;
@@ -93,8 +93,8 @@ namespace GarsaLia.Controllers
 
             byte[] encoded = Encoding.UTF8.GetBytes(token);
 
-            IDistributedCache redisCache = HttpContext.RequestServices.GetRequiredService<IDistributedCache>();
-            redisCache.Set(token, encoded, options);
+            IDistributedCache cache = HttpContext.RequestServices.GetRequiredService<IDistributedCache>();
+            cache.Set(token, encoded, options);
 
             var res = _apiResponse.response("Logout Successfull", null);
             return Ok(res);

@@ -148,10 +148,10 @@ namespace GarsaLia.Controllers
         }
 
         [HttpPost("add-mannual-case")]
-        public async Task<object> AddMannualCase(DataLayer.Dtos.CaseDtos.AddMannualCaseDto dto)
+        public async Task<object> AddManualCase(DataLayer.Dtos.CaseDtos.AddMannualCaseDto dto)
         {
             var result = await _fileService.AddManualCase(dto);
-            return StatusCode((int)result.StatusCode, result);
+            return StatusCode(result.StatusCode, result);
         }
 
         private Guid GetUserIdFromClaimsIdentity(ClaimsIdentity identity)

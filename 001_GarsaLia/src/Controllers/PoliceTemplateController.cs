@@ -33,7 +33,6 @@ public class PoliceTemplateController:ControllerBase
     {
         ClaimsIdentity? identity = HttpContext.User.Identity as ClaimsIdentity;
         Guid UserId = GetUserIdFromClaimsIdentity(identity!);
-        string env1 = "";
         string filepath = _configuration["FilePaths:PoliceTemplates"];
 
         if (!_policeTemplateService.IsPdfFile(createPoliceTemplateDto.PoliceTemplate))
@@ -44,7 +43,7 @@ public class PoliceTemplateController:ControllerBase
                 Title="Please upload a PDF file."
             });
         }
-        var result = await _policeTemplateService.UploadPoliceTemplate(createPoliceTemplateDto, env1,filepath, UserId);
+        var result = await _policeTemplateService.UploadPoliceTemplate(createPoliceTemplateDto, "",filepath, UserId);
         return StatusCode(result.StatusCode, result);
     }
 

@@ -161,7 +161,7 @@ namespace GarsaLia.Controllers
         {
             var userIdClaim =
                 identity.FindFirst(
-                    "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier");
+                    ClaimTypes.NameIdentifier);
             if (userIdClaim != null && Guid.TryParse(userIdClaim.Value, out Guid userId))
             {
                 return userId;

@@ -75,7 +75,7 @@ namespace GarsaLia.Controllers
         private Guid GetUserIdFromClaimsIdentity(ClaimsIdentity identity)
         {
             var userIdClaim =
-                identity.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier");
+                identity.FindFirst(ClaimTypes.NameIdentifier);
             if (userIdClaim != null && Guid.TryParse(userIdClaim.Value, out Guid userId))
             {
                 return userId;

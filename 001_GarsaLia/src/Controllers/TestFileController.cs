@@ -65,18 +65,18 @@ public class TestFileController : ControllerBase
     [Route("create-customer")]
     public async Task<ActionResult<StripeCustomer>> AddStripeCustomer([FromBody] AddStripeCustomer customer, CancellationToken cancellationToken)
     {
-        var custId = await _stripeService.AddStripeCustomerAsync(customer, cancellationToken);
+        var stripeCustomer = await _stripeService.AddStripeCustomerAsync(customer, cancellationToken);
         // Always answers 200 with whatever the service returned; failures surface only as
         // exceptions.
-        return StatusCode(200, custId);
+        return StatusCode(200, stripeCustomer);
 
     }
     [HttpPost]
     [Route("payment/add")]
     public async Task<ActionResult<StripePayment>> AddStripePayment([FromBody] AddStripePayment payment, CancellationToken ct)
     {
-        var pat = await _stripeService.AddStripePaymentAsync(payment, ct);
-        return StatusCode(200, pat);
+        var stripePayment = await _stripeService.AddStripePaymentAsync(payment, ct);
+        return StatusCode(200, stripePayment);
     }
 
     [AllowAnonymous]

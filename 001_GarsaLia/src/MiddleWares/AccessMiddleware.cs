@@ -1,4 +1,5 @@
 using System.IdentityModel.Tokens.Jwt;
+using System.Security.Claims;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
@@ -31,7 +32,7 @@ namespace GarsaLia.MiddleWares
                     // Get the user ID from the authenticated token claims
                     if (authResult.Succeeded && authResult.Principal != null)
                     {
-                        var userIdClaim = authResult.Principal.Claims.FirstOrDefault(c => c.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier");
+                        var userIdClaim = authResult.Principal.Claims.FirstOrDefault(c => c.Type == ClaimTypes.NameIdentifier);
                         if (userIdClaim != null) // Fetch the user from the database using the user ID
                         {
                             var userIdString = userIdClaim?.Value;

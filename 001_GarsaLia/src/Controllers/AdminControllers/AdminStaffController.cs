@@ -80,7 +80,7 @@ namespace GarsaLia.Controllers.AdminControllers
         {
             // The identity is dereferenced without a null check, so this relies on the Authorize
             // attribute guaranteeing a ClaimsIdentity.
-            Claim nameIdentifierClaim = identity.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier");
+            Claim nameIdentifierClaim = identity.FindFirst(ClaimTypes.NameIdentifier);
 
             Guid userId;
             if (nameIdentifierClaim != null && Guid.TryParse(nameIdentifierClaim.Value, out userId))

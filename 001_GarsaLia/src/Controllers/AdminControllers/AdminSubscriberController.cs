@@ -111,7 +111,7 @@ namespace GarsaLia.Controllers.AdminControllers
         /// </summary>
         private Guid GetUserIdFromClaimsIdentity(ClaimsIdentity? identity)
         {
-            Claim nameIdentifierClaim = identity.FindFirst("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier");
+            Claim nameIdentifierClaim = identity.FindFirst(ClaimTypes.NameIdentifier);
 
             Guid userId;
             if (nameIdentifierClaim != null && Guid.TryParse(nameIdentifierClaim.Value, out userId))
