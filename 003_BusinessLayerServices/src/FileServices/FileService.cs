@@ -196,7 +196,7 @@ namespace BusinessLayer.Services.FileServices
 
                         if (GetItem.type == "covertemplate")
                         {
-                            string tCoverTemplateServerePath = await _objectStorageService.GetObject(_fileRepo.GetCovertemplateAsync(GetItem.Id).Result.FilePath, 30);
+                            string tCoverTemplateServerePath = await _objectStorageService.GetObject(_fileRepo.GetCoverTemplateAsync(GetItem.Id).Result.FilePath, 30);
 
                             var res = await _fileRepo.GetCoordinatesForCoverTemplate(GetItem.Id);
                             if (res.StatusCode == 200)
@@ -400,7 +400,7 @@ namespace BusinessLayer.Services.FileServices
 
                     if (GetItem.type == "covertemplate")
                     {
-                        string tCoverTemplateServerePath = await _objectStorageService.GetObject(_fileRepo.GetCovertemplateAsync(GetItem.Id).Result.FilePath, 30);
+                        string tCoverTemplateServerePath = await _objectStorageService.GetObject(_fileRepo.GetCoverTemplateAsync(GetItem.Id).Result.FilePath, 30);
 
                         var res = await _fileRepo.GetCoordinatesForCoverTemplate(GetItem.Id);
                         if (res.StatusCode == 200)

@@ -212,7 +212,7 @@ namespace DataLayer.Repository.FileRepo
             return await _context.Cases.Include(x => x.Report).FirstOrDefaultAsync(x => x.Id == caseId);
         }
 
-        public async Task<CoverTemplate> GetCovertemplateAsync(Guid coverTemplateId)
+        public async Task<CoverTemplate> GetCoverTemplateAsync(Guid coverTemplateId)
         {
             return await _context.CoverTemplates.FindAsync(coverTemplateId);
         }

@@ -26,7 +26,7 @@ namespace DataLayer.Repository.FileRepo
         Task<ResponseType> GetCoordinatesForCoverTemplate(Guid coverTemplateId);
         Task<List<Case>> GetCasePathsAsync(Guid reportId, string qualificationType);
         Task<Case> GetCaseAsync(Guid caseId);
-        Task<CoverTemplate> GetCovertemplateAsync(Guid coverTemplateId);
+        Task<CoverTemplate> GetCoverTemplateAsync(Guid coverTemplateId);
         Task<MarketingLibrary> GetMarketingLibraryAsync(Guid marketingLibraryId);
         Task AddPassenger(Case finalizedCase, string pdfPath, string name, string coverPath);
         Task FinalizeCase(List<FinalizeBulkDto2> flist, Case finalizedCase, string coverUrl);

@@ -41,8 +41,7 @@ namespace DataLayer.Repository.PoliceTemplateRepo
                     policeTemplate.LogoPath = "";
                     _context.PoliceTemplates.Add(policeTemplate);
                     await _context.SaveChangesAsync();
-                    var PId = policeTemplate.Id;
-                    var NewPoliceTemplate = await _context.PoliceTemplates.Where(x => x.Id == PId).FirstOrDefaultAsync();
+                    var NewPoliceTemplate = await _context.PoliceTemplates.Where(x => x.Id == policeTemplate.Id).FirstOrDefaultAsync();
                     NewPoliceTemplate.FilePath = await _objectStorageService.GetObject(NewPoliceTemplate.FilePath, 30);
                     NewPoliceTemplate.LogoPath = "";
                     // Committed once the link is signed, so a failure above rolls the template back.

@@ -57,10 +57,9 @@ namespace DataLayer.Repository.PrinterPreferencesRepo
                 else
                 {
                     // Create new preferences if they don't exist
-                    Guid userguid = _jwtToken.ExtractUserId();
                     var newPreferences = new Models.PrinterPreferences
                     {
-                        UserId = userguid,
+                        UserId = userid,
                         Preference1Printer = dto.Preference1Printer,
                         Preference1Tray = dto.Preference1Tray,
                         Preference2Printer = dto.Preference2Printer,

@@ -74,8 +74,7 @@ namespace DataLayer.Repository.SearchCaseRepo
                     // The status text matches enum names in any letter case.
                     if (!Enum.TryParse<QualificationStatuses>(qualificationStatus, true, out QualificationStatuses parsedQStatus))
                     {
-                        QualificationStatuses? temp = null;
-                        qStatus = temp;
+                        qStatus = null;
 
                     }
 
@@ -89,19 +88,18 @@ namespace DataLayer.Repository.SearchCaseRepo
 
                 if (!string.IsNullOrEmpty(verificationStatus))
                 {
-                    CaseVerificationStatuses? VStatus;
+                    CaseVerificationStatuses? vStatus;
                     if (!Enum.TryParse<CaseVerificationStatuses>(verificationStatus, true, out CaseVerificationStatuses parsedVStatus))
                     {
-                        CaseVerificationStatuses? temp = null;
-                        VStatus = temp;
+                        vStatus = null;
                     }
 
                     else
                     {
-                        VStatus = parsedVStatus;
+                        vStatus = parsedVStatus;
                     }
 
-                    query = query.Where(x => verificationStatus != null && x.Verification == VStatus);
+                    query = query.Where(x => verificationStatus != null && x.Verification == vStatus);
                 }
 
 

@@ -18,9 +18,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
 
             // Users without a role are left out. The query runs only at each branch's ToList.
             var Users = _context.Users.Where(x => x.userRole != null && x.userRole.Name == "organization");
-            // AddDays(1).AddTicks(-1).Date folds back to today's date at midnight UTC, so today is
-            // the start of the current UTC day, not its end.
-            var today = DateTime.UtcNow.Date.AddDays(1).AddTicks(-1).Date;
+            var today = DateTime.UtcNow.Date;
             switch (type)
             {
                 // A missing type falls through to the daily window.
@@ -74,7 +72,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                     break;
 
                 case "yesterday":
-                    var yesterdayStart = DateTime.UtcNow.Date.AddDays(-1).Date;
+                    var yesterdayStart = DateTime.UtcNow.Date.AddDays(-1);
                     // Comparing CreatedAt.Date ignores the time of day, so the whole previous UTC
                     // calendar day is counted.
                     viewCountryStats = Users.Where(x => x.CreatedAt.Date == yesterdayStart).GroupBy(user => user.Country).Select(group => new ViewCountryStats
@@ -113,11 +111,10 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
 
                 case "lastquarter":
                     // Calculate the previous quarter based on the current month
-                    var curr = new DateTime(today.Year, today.Month, today.Day);
                     // Months 1-3 give quarter 1 and months 4-6 give quarter 2; for example, May
                     // (5) gives (5-1)/3+1 = 2.
-                    var currentQuarter = (curr.Month - 1) / 3 + 1; // Determine which quarter the current month is in
-                    var currentYear = curr.Year;
+                    var currentQuarter = (today.Month - 1) / 3 + 1; // Determine which quarter the current month is in
+                    var currentYear = today.Year;
 
                     // Step back one quarter
                     var previousQuarterNumber = currentQuarter - 1;

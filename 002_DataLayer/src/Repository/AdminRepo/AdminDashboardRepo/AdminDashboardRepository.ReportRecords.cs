@@ -197,13 +197,13 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
 
                 // Both files are renamed before the database changes. If only one rename fails,
                 // the other file keeps its new name while the record keeps the old title.
-                dynamic res0 = await _objectStorageService.RenameObject(
+                dynamic pdfRename = await _objectStorageService.RenameObject(
                     "",
                     report.Title + ".pdf",
                     updateReportDto.Title + ".pdf",
                     true
                 );
-                dynamic res1 = await _objectStorageService.RenameObject(
+                dynamic csvRename = await _objectStorageService.RenameObject(
                     "",
                     report.Title + ".csv",
                     updateReportDto.Title + ".csv",
@@ -212,7 +212,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
 
                 // The dynamic results are read as dictionaries below, so each must be an
                 // IDictionary<string, object>, or the cast throws and the catch returns 500.
-                if (res0?.StatusCode != 200 || res1?.StatusCode != 200)
+                if (pdfRename?.StatusCode != 200 || csvRename?.StatusCode != 200)
                     return new ResponseType
                     {
                         Title = "Some Error Occured! please try again later!",
@@ -221,14 +221,14 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                     };
 
                 string pdfUrl = "";
-                IDictionary<string, object> dict0 = (IDictionary<string, object>)res0;
-                if (dict0.ContainsKey("Url"))
-                    pdfUrl = dict0["Url"] as string ?? "";
+                IDictionary<string, object> pdfRenameValues = (IDictionary<string, object>)pdfRename;
+                if (pdfRenameValues.ContainsKey("Url"))
+                    pdfUrl = pdfRenameValues["Url"] as string ?? "";
 
                 string csvUrl = "";
-                IDictionary<string, object> dict1 = (IDictionary<string, object>)res1;
-                if (dict1.ContainsKey("Url"))
-                    csvUrl = dict1["Url"] as string ?? "";
+                IDictionary<string, object> csvRenameValues = (IDictionary<string, object>)csvRename;
+                if (csvRenameValues.ContainsKey("Url"))
+                    csvUrl = csvRenameValues["Url"] as string ?? "";
 
                 // The title and URL are saved only after both renames report 200.
                 report.Title = updateReportDto.Title;

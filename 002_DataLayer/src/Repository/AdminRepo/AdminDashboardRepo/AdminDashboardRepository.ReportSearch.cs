@@ -19,7 +19,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                 // pageNo is zero-based: page 0 skips nothing, page 2 with size 10 skips 20 rows.
                 int skip = pageNo * pageSize;
 
-                IQueryable<DashboardReport> query = _context.DashboardReports.Include(r => r.Firms).AsQueryable();
+                IQueryable<DashboardReport> query = _context.DashboardReports.Include(r => r.Firms);
 
                 // A search term is ignored unless filterBy picks a field; 0 or any value other
                 // than 1 to 3 returns every report.

@@ -60,7 +60,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
 
             // The filters above run in the database. Grouping and the culture-dependent month
             // names run in memory; rows are ordered by month number, before the names are made.
-            var groupedQuery = q.AsEnumerable()
+            return q.AsEnumerable()
         .GroupBy(p => new { p.CreatedAt.Year, p.CreatedAt.Month })
         .OrderBy(g => g.Key.Year)
         .ThenBy(g => g.Key.Month)
@@ -72,8 +72,6 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
             ExpectedRevenue = CalculateExpectedRevenue(g.Key.Year, g.Key.Month)
         })
         .ToList();
-
-            return groupedQuery;
         }
 
 

@@ -79,7 +79,7 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                     break;
                 case "yesterday":
                     {
-                        var yesterdayStart = DateTime.UtcNow.Date.AddDays(-1).Date;
+                        var yesterdayStart = DateTime.UtcNow.Date.AddDays(-1);
                         // Only the date part of CreatedAt is compared, so any time during
                         // yesterday (UTC) matches.
                         activeSubscribers = initialSub.Count(x => x.Status == UserStatuses.Active && (x.CreatedAt.Date == yesterdayStart));
@@ -119,16 +119,16 @@ namespace DataLayer.Repository.AdminRepo.AdminDashboardRepo
                         // Quarter number is 1–4. For example, month 5 gives (5−1)/3+1 = 2.
                         int quarterNumber = (currentDate.Month - 1) / 3 + 1;
                         int previousQuarterStartYear = currentDate.Year;
-                        // This holds the first month of the previous quarter, not a quarter
-                        // number. Quarter 2 gives (2−2)*3+1 = 1, January. Quarter 1 gives −2, and
-                        // the next step wraps it to 10, October of the previous year.
-                        int previousQuarterStartQuarter = (quarterNumber - 2) * 3 + 1;
-                        if (previousQuarterStartQuarter <= 0)
+                        // The first month of the previous quarter. Quarter 2 gives (2−2)*3+1 = 1,
+                        // January. Quarter 1 gives −2, and the next step wraps it to 10, October
+                        // of the previous year.
+                        int previousQuarterStartMonth = (quarterNumber - 2) * 3 + 1;
+                        if (previousQuarterStartMonth <= 0)
                         {
-                            previousQuarterStartQuarter += 12;
+                            previousQuarterStartMonth += 12;
                             previousQuarterStartYear -= 1;
                         }
-                        var previousQuarterStart = new DateTime(previousQuarterStartYear, previousQuarterStartQuarter, 1, 0, 0, 0, DateTimeKind.Utc);
+                        var previousQuarterStart = new DateTime(previousQuarterStartYear, previousQuarterStartMonth, 1, 0, 0, 0, DateTimeKind.Utc);
                         // The end is the last tick before the next quarter starts. Because
                         // CreatedAt.Date is compared, the whole final day is included.
                         var previousQuarterEnd = previousQuarterStart.AddMonths(3).AddTicks(-1);

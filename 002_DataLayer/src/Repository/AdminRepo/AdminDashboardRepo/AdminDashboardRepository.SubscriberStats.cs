@@ -23,10 +23,7 @@ public partial class AdminDashboardRepository : IAdminDashboardRepository
 
         List<ViewSubscriberStats> subscriberStats;
 
-        // Adding a day, stepping back one tick and truncating again yields the current UTC
-        // midnight. For example, 14:00 on the 10th becomes 23:59:59.9999999 on the 10th, then
-        // midnight of the 10th.
-        var today = DateTime.UtcNow.Date.AddDays(1).AddTicks(-1).Date;
+        var today = DateTime.UtcNow.Date;
 
         // Matching ignores case, so "LastWeek" and "lastweek" select the same branch.
         switch (type?.ToLower())
@@ -131,7 +128,7 @@ public partial class AdminDashboardRepository : IAdminDashboardRepository
             case "yesterday":
                 // Comparing CreatedAt.Date for equality covers the whole previous UTC calendar
                 // day, midnight to midnight.
-                var yesterdayStart = DateTime.UtcNow.Date.AddDays(-1).Date;
+                var yesterdayStart = DateTime.UtcNow.Date.AddDays(-1);
 
                 subscriberStats = users
                     .Where(x => x.CreatedAt.Date == yesterdayStart)
