@@ -43,7 +43,7 @@ namespace GarsaLia.Controllers
         [HttpGet("download/{caseId}")]
         public async Task<object> DownloadSingleFile([FromRoute] Guid caseId, string? type = null)
         {
-            var result = await _finalizedDocumentsService.DownlaodSingleFile(caseId, type);
+            var result = await _finalizedDocumentsService.DownloadSingleFile(caseId, type);
             return StatusCode(result.StatusCode, result);
         }
 
@@ -69,9 +69,9 @@ namespace GarsaLia.Controllers
         }
 
         [HttpGet("export-excell-data/{reportId}")]
-        public async Task<IActionResult> ExportExcellData([FromRoute]Guid reportId)
+        public async Task<IActionResult> ExportExcelData([FromRoute]Guid reportId)
         {
-            var result = await _finalizedDocumentsService.ExportExcellData(reportId);
+            var result = await _finalizedDocumentsService.ExportExcelData(reportId);
 
             if (result.StatusCode == 200)
             {

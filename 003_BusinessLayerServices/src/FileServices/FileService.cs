@@ -100,16 +100,16 @@ namespace BusinessLayer.Services.FileServices
         public async System.Threading.Tasks.Task<DataLayer.Utils.ResponseType> FinalizeBulkCases(System.Collections.Generic.List<DataLayer.Dtos.FileDto.FinalizeBulkDtos.FinalizeBulkDto2> flist)
         {
             string qualificationType;
-            GarsaLia.Models.Report my_reports;
+            GarsaLia.Models.Report report;
 
             try
             {
                 _logger.LogInformation("FinalizeBulkCases() Called");
 
                 // Fetch cases based on report ID and qualification type
-                var ReportId = flist.Where(x => x.type == "report").FirstOrDefault().Id;
+                var reportId = flist.Where(x => x.type == "report").FirstOrDefault().Id;
                 qualificationType = flist.Where(x => x.type == "report").FirstOrDefault().qualificationType;
-                var getCases = await _fileRepo.GetCasePathsAsync(ReportId, qualificationType);
+                var getCases = await _fileRepo.GetCasePathsAsync(reportId, qualificationType);
 
                 // Check if any cases are found
                 if (getCases.Count == 0)
@@ -121,9 +121,9 @@ namespace BusinessLayer.Services.FileServices
                     };
                 }
 
-                my_reports = await _context.Reports.Where(r => r.Id == ReportId).FirstOrDefaultAsync();
-                my_reports.IsDownloadable = false;
-                _context.Reports.Update(my_reports);
+                report = await _context.Reports.Where(r => r.Id == reportId).FirstOrDefaultAsync();
+                report.IsDownloadable = false;
+                _context.Reports.Update(report);
                 await _context.SaveChangesAsync();
                 _logger.LogInformation("1 - Report set to be processing");
 
@@ -156,9 +156,9 @@ namespace BusinessLayer.Services.FileServices
                 _logger.LogInformation("ProcessJobOnBulkFinalizing() Called");
                 _logger.LogInformation("2 - Processing Start");
 
-                var ReportId = flist.Where(x => x.type == "report").FirstOrDefault().Id;
+                var reportId = flist.Where(x => x.type == "report").FirstOrDefault().Id;
                 var qualificationType = flist.Where(x => x.type == "report").FirstOrDefault().qualificationType;
-                var getCases = await _fileRepo.GetCasePathsAsync(ReportId, qualificationType);
+                var getCases = await _fileRepo.GetCasePathsAsync(reportId, qualificationType);
 
                 _logger.LogInformation("3 - Cases found" + getCases.Count().ToString());
                 _logger.LogInformation("4 - Processing Cases");
@@ -171,7 +171,7 @@ namespace BusinessLayer.Services.FileServices
                     List<string> Pdfpaths = new List<string>();
                     List<List<string>> PassengersPdfPathsList = new List<List<string>>();
                     List<string> PassengersCoverLetters = new List<string>();
-                    string ttempCoverTemplatePath = string.Empty;
+                    string caseCoverLetterPath = string.Empty;
                     for (int j = 0; j < passengersData.Count(); j++)
                     {
                         PassengersPdfPathsList.Add(new List<string>());
@@ -179,12 +179,12 @@ namespace BusinessLayer.Services.FileServices
 
                     // Items are visited by their sequence field from 0 to Count-1, so sequences
                     // must be unique and gap-free; a missing number makes FirstOrDefault return
-                    // null and GetItem.type throws.
+                    // null and item.type throws.
                     for (int i = 0; i < flist.Count(); i++)
                     {
-                        var GetItem = flist.Where(x => x.sequence == i).FirstOrDefault();
+                        var item = flist.Where(x => x.sequence == i).FirstOrDefault();
 
-                        if (GetItem.type == "report")
+                        if (item.type == "report")
                         {
                             var tCasePath = await _objectStorageService.GetObject(c.FilePath, 30);
                             Pdfpaths.Add(tCasePath);
@@ -194,11 +194,11 @@ namespace BusinessLayer.Services.FileServices
 
                         }
 
-                        if (GetItem.type == "covertemplate")
+                        if (item.type == "covertemplate")
                         {
-                            string tCoverTemplateServerePath = await _objectStorageService.GetObject(_fileRepo.GetCoverTemplateAsync(GetItem.Id).Result.FilePath, 30);
+                            string tCoverTemplateServerPath = await _objectStorageService.GetObject(_fileRepo.GetCoverTemplateAsync(item.Id).Result.FilePath, 30);
 
-                            var res = await _fileRepo.GetCoordinatesForCoverTemplate(GetItem.Id);
+                            var res = await _fileRepo.GetCoordinatesForCoverTemplate(item.Id);
                             if (res.StatusCode == 200)
                             {
                                 List<GarsaLia.Models.Coordinate> tcoordinates = (List<GarsaLia.Models.Coordinate>)res.Data;
@@ -219,7 +219,7 @@ namespace BusinessLayer.Services.FileServices
                                     for (int j = 0; j < passengersData.Count; j++)
                                     {
                                         var passengerData = (Newtonsoft.Json.Linq.JObject)passengersData[j];
-                                        string tempcoverTemplatePath = await WriteTextOnPdf(tCoverTemplateServerePath, tcoordinates, passengerData);
+                                        string tempcoverTemplatePath = await WriteTextOnPdf(tCoverTemplateServerPath, tcoordinates, passengerData);
                                         PassengersPdfPathsList[j].Add(tempcoverTemplatePath);
                                         PassengersCoverLetters.Add(tempcoverTemplatePath);
                                     }
@@ -228,19 +228,19 @@ namespace BusinessLayer.Services.FileServices
                                 // The case-level cover letter reuses the template path fetched
                                 // earlier, so it has to run after the per-passenger letters that
                                 // read the same template.
-                                tCoverTemplateServerePath = await WriteTextOnPdf(tCoverTemplateServerePath, tcoordinates, extractedData);
-                                ttempCoverTemplatePath = tCoverTemplateServerePath;
-                                Pdfpaths.Add(ttempCoverTemplatePath);
+                                tCoverTemplateServerPath = await WriteTextOnPdf(tCoverTemplateServerPath, tcoordinates, extractedData);
+                                caseCoverLetterPath = tCoverTemplateServerPath;
+                                Pdfpaths.Add(caseCoverLetterPath);
                             }
                             else
                             {
-                                Pdfpaths.Add(tCoverTemplateServerePath);
+                                Pdfpaths.Add(tCoverTemplateServerPath);
                             }
                         }
 
-                        if (GetItem.type == "marketinglibrary")
+                        if (item.type == "marketinglibrary")
                         {
-                            string marketingLibraryPath = await _objectStorageService.GetObject(_fileRepo.GetMarketingLibraryAsync(GetItem.Id).Result.FilePath, 30);
+                            string marketingLibraryPath = await _objectStorageService.GetObject(_fileRepo.GetMarketingLibraryAsync(item.Id).Result.FilePath, 30);
                             Pdfpaths.Add(marketingLibraryPath);
 
                             // Marketing inserts go into every passenger's merged PDF as well as
@@ -292,7 +292,7 @@ namespace BusinessLayer.Services.FileServices
                         // per-passenger letters go to the cover-templates folder;
                         // SaveFinalizedCaseToServer deletes the local temp file, so the cleanup
                         // below usually finds nothing left.
-                        string tCoverTemplateUrlPath = await SaveFinalizedCaseToServer(ttempCoverTemplatePath, finalizedPath, c.CaseName);
+                        string tCoverTemplateUrlPath = await SaveFinalizedCaseToServer(caseCoverLetterPath, finalizedPath, c.CaseName);
 
                         if (tCasePath != "false")
                         {
@@ -307,16 +307,16 @@ namespace BusinessLayer.Services.FileServices
                     PassengersPdfPathsList.Clear();
                     // This is only a fallback; cover letters and merged PDFs are normally deleted
                     // by SaveFinalizedCaseToServer after upload.
-                    if (File.Exists(ttempCoverTemplatePath))
+                    if (File.Exists(caseCoverLetterPath))
                     {
-                        File.Delete(ttempCoverTemplatePath);
+                        File.Delete(caseCoverLetterPath);
                     }
-                    ttempCoverTemplatePath = string.Empty;
+                    caseCoverLetterPath = string.Empty;
                 }
                 // IsDownloadable is set back to true only when every case is processed; an
                 // exception in any case ends the job first and leaves the report marked not
                 // downloadable.
-                var getReportById = await _context.Reports.Where(r => r.Id == ReportId).FirstOrDefaultAsync();
+                var getReportById = await _context.Reports.Where(r => r.Id == reportId).FirstOrDefaultAsync();
                 getReportById.IsDownloadable = true;
                 _context.Reports.Update(getReportById);
                 await _context.SaveChangesAsync();
@@ -332,9 +332,9 @@ namespace BusinessLayer.Services.FileServices
             try
             {
                 var myCase = await _fileRepo.GetCaseAsync(finalizeCaseDto.Where(x => x.type == "case").FirstOrDefault().Id);
-                var my_reports = await _context.Reports.Where(r => r.Id == myCase.Report.Id).FirstOrDefaultAsync();
-                my_reports.IsDownloadable = false;
-                _context.Reports.Update(my_reports);
+                var report = await _context.Reports.Where(r => r.Id == myCase.Report.Id).FirstOrDefaultAsync();
+                report.IsDownloadable = false;
+                _context.Reports.Update(report);
                 _context.Cases.Update(myCase);
                 await _context.SaveChangesAsync();
 
@@ -375,11 +375,11 @@ namespace BusinessLayer.Services.FileServices
 
                 var passengersData = Newtonsoft.Json.Linq.JArray.Parse(myCase.ExtraData);
 
-                string ttempCoverTemplatePath = string.Empty;
+                string caseCoverLetterPath = string.Empty;
                 for (int i = 0; i < finalizeCaseDto.Count(); i++)
                 {
-                    var GetItem = finalizeCaseDto.Where(x => x.sequence == i).FirstOrDefault();
-                    if (GetItem.type == "case")
+                    var item = finalizeCaseDto.Where(x => x.sequence == i).FirstOrDefault();
+                    if (item.type == "case")
                     {
                         string casePath = await _objectStorageService.GetObject(myCase.FilePath, 30);
                         Pdfpaths.Add(casePath);
@@ -398,11 +398,11 @@ namespace BusinessLayer.Services.FileServices
                         }
                     }
 
-                    if (GetItem.type == "covertemplate")
+                    if (item.type == "covertemplate")
                     {
-                        string tCoverTemplateServerePath = await _objectStorageService.GetObject(_fileRepo.GetCoverTemplateAsync(GetItem.Id).Result.FilePath, 30);
+                        string tCoverTemplateServerPath = await _objectStorageService.GetObject(_fileRepo.GetCoverTemplateAsync(item.Id).Result.FilePath, 30);
 
-                        var res = await _fileRepo.GetCoordinatesForCoverTemplate(GetItem.Id);
+                        var res = await _fileRepo.GetCoordinatesForCoverTemplate(item.Id);
                         if (res.StatusCode == 200)
                         {
                             List<GarsaLia.Models.Coordinate> tcoordinates = (List<GarsaLia.Models.Coordinate>)res.Data;
@@ -422,7 +422,7 @@ namespace BusinessLayer.Services.FileServices
                                 for (int j = 0; j < passengersData.Count; j++)
                                 {
                                     var passengerData = (Newtonsoft.Json.Linq.JObject)passengersData[j];
-                                    string tempcoverTemplatePath = await WriteTextOnPdf(tCoverTemplateServerePath, tcoordinates, passengerData);
+                                    string tempcoverTemplatePath = await WriteTextOnPdf(tCoverTemplateServerPath, tcoordinates, passengerData);
                                     coverLettersList.Add(tempcoverTemplatePath);
                                 }
                                 if (coverLettersList.Any())
@@ -448,24 +448,24 @@ namespace BusinessLayer.Services.FileServices
                                 }
                             }
 
-                            tCoverTemplateServerePath = await WriteTextOnPdf(tCoverTemplateServerePath, tcoordinates, extractedData);
-                            ttempCoverTemplatePath = tCoverTemplateServerePath;
-                            Pdfpaths.Add(ttempCoverTemplatePath);
+                            tCoverTemplateServerPath = await WriteTextOnPdf(tCoverTemplateServerPath, tcoordinates, extractedData);
+                            caseCoverLetterPath = tCoverTemplateServerPath;
+                            Pdfpaths.Add(caseCoverLetterPath);
                         }
                         else
                         {
-                            Pdfpaths.Add(tCoverTemplateServerePath);
+                            Pdfpaths.Add(tCoverTemplateServerPath);
                             // When no coordinates are returned, the unfilled template is added to
                             // every passenger copy too, unlike the bulk job, which adds it only to
                             // the case PDF.
-                            PassengersPdfPathsList.ForEach(x => x.Add(tCoverTemplateServerePath));
+                            PassengersPdfPathsList.ForEach(x => x.Add(tCoverTemplateServerPath));
                         }
                     }
 
-                    if (GetItem.type == "marketinglibrary")
+                    if (item.type == "marketinglibrary")
 
                     {
-                        string marketingLibraryPath = await _objectStorageService.GetObject(_fileRepo.GetMarketingLibraryAsync(GetItem.Id).Result.FilePath, 30);
+                        string marketingLibraryPath = await _objectStorageService.GetObject(_fileRepo.GetMarketingLibraryAsync(item.Id).Result.FilePath, 30);
                         Pdfpaths.Add(marketingLibraryPath);
                         if (PassengersPdfPathsList.Any())
                         {
@@ -523,7 +523,7 @@ namespace BusinessLayer.Services.FileServices
                 {
 
                     string serverMergedPath = await SaveFinalizedCaseToServer(mergePath, finalizedPath, myCase.CaseName);
-                    string serverCoverTemplatePath = await SaveFinalizedCaseToServer(ttempCoverTemplatePath, finalizedPath, myCase.CaseName);
+                    string serverCoverTemplatePath = await SaveFinalizedCaseToServer(caseCoverLetterPath, finalizedPath, myCase.CaseName);
 
                     if (serverMergedPath != "false")
                     {
@@ -543,9 +543,9 @@ namespace BusinessLayer.Services.FileServices
                             // uploads; if it fails, the report stays not downloadable.
                             caseDetail.IsDownloadable = true;
                             dbContext.Cases.Update(caseDetail);
-                            var my_reports = await dbContext.Reports.Where(r => r.Id == caseDetail.Report.Id).FirstOrDefaultAsync();
-                            my_reports.IsDownloadable = true;
-                            dbContext.Reports.Update(my_reports);
+                            var report = await dbContext.Reports.Where(r => r.Id == caseDetail.Report.Id).FirstOrDefaultAsync();
+                            report.IsDownloadable = true;
+                            dbContext.Reports.Update(report);
                             // Save changes
                             await dbContext.SaveChangesAsync();
                         }
@@ -605,13 +605,13 @@ namespace BusinessLayer.Services.FileServices
                                 {
                                     var cb = stamper.GetOverContent(coordinate.PageNo);
 
-                                    float eExtraXCoordinate = -100;
+                                    float extraYCoordinate = -100;
                                     float x = (float)coordinate.X1;
                                     // Y1 is measured from the top, but PDF space starts at the
                                     // bottom, hence the flip from page height; the -100 and +106
                                     // shifts net +6. On a 792-point page with Y1 = 100, y = 792 -
                                     // 100 - 100 + 106 = 698.
-                                    float y = reader.GetPageSize(coordinate.PageNo).Height - (float)coordinate.Y1+eExtraXCoordinate;
+                                    float y = reader.GetPageSize(coordinate.PageNo).Height - (float)coordinate.Y1+extraYCoordinate;
                                     float padding = 106;
                                     y=y+padding;
                                     float width = (float)coordinate.BoxWidth;
@@ -895,10 +895,7 @@ namespace BusinessLayer.Services.FileServices
                 {
                     var pdfBytes = pdfStream.ToArray();
 
-                    using (var fileStream = new MemoryStream(pdfBytes))
-                    {
-                        File.WriteAllBytes(tempFilePath, pdfBytes);
-                    };
+                    File.WriteAllBytes(tempFilePath, pdfBytes);
                 }
                 using (var fileStream = new FileStream(tempFilePath, FileMode.Open, FileAccess.ReadWrite))
                 {
@@ -914,10 +911,10 @@ namespace BusinessLayer.Services.FileServices
                 System.Console.WriteLine("File added on the server....");
                 using (var dbContext = new GarsaLia.Models.PrmsPrmsDbContext.PrmsDbContext(_dbOptions))
                 {
-                    var _case = await dbContext.Cases.Where(c => c.Id == caseId).FirstOrDefaultAsync();
+                    var processedCase = await dbContext.Cases.Where(c => c.Id == caseId).FirstOrDefaultAsync();
 
-                    _case.IsProcessing = false;
-                    dbContext.Cases.Update(_case);
+                    processedCase.IsProcessing = false;
+                    dbContext.Cases.Update(processedCase);
                     await dbContext.SaveChangesAsync();
                 }
             }

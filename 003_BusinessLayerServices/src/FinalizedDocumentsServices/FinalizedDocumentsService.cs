@@ -17,9 +17,9 @@ namespace BusinessLayer.Services.FinalizedDocumentsServices
             return await _finalizedDocumentsRepository.GetAllFinalizedDocuments(userId, pageNo, pageSize, fileName, finalizedDate, templateName);
         }
 
-        public async Task<ResponseType> DownlaodSingleFile(Guid caseId, string? type)
+        public async Task<ResponseType> DownloadSingleFile(Guid caseId, string? type)
         {
-            return await _finalizedDocumentsRepository.DownlaodSingleFile(caseId, type);
+            return await _finalizedDocumentsRepository.DownloadSingleFile(caseId, type);
         }
 
         public async Task<ResponseType> DownloadBulkDocuments(Guid reportId, string type)
@@ -32,9 +32,9 @@ namespace BusinessLayer.Services.FinalizedDocumentsServices
             return await _finalizedDocumentsRepository.GetAllFinalizedIndividualDocuments(userId, pageNo, pageSize, fileName);
         }
 
-        public async Task<ResponseType> ExportExcellData(Guid reportId)
+        public async Task<ResponseType> ExportExcelData(Guid reportId)
         {
-            return await _finalizedDocumentsRepository.ExportExcellData(reportId);
+            return await _finalizedDocumentsRepository.ExportExcelData(reportId);
         }
     }
 }

@@ -26,14 +26,14 @@ namespace BusinessLayer.Services.ReportService
         private readonly IJwtToken _jwtToken;
         private readonly PrmsDbContext _context;
 
-        public PdfReportGenerator(FirmStatsService firmStatsService, FirmUsersService firmUsersService, RevenueChartService revenueChartService, IObjectStorageService objectStorageService, IJwtToken _jwtToken, PrmsDbContext _context)
+        public PdfReportGenerator(FirmStatsService firmStatsService, FirmUsersService firmUsersService, RevenueChartService revenueChartService, IObjectStorageService objectStorageService, IJwtToken jwtToken, PrmsDbContext context)
         {
             this.firmStatsService = firmStatsService;
             this.firmUsersService = firmUsersService;
             this.revenueChartService = revenueChartService;
             this._objectStorageService = objectStorageService;
-            this._jwtToken = _jwtToken;
-           this._context = _context;
+            this._jwtToken = jwtToken;
+           this._context = context;
 
         }
 

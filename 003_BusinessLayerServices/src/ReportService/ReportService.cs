@@ -245,10 +245,7 @@ namespace BusinessLayer.Services.ReportService
                 using (MemoryStream tempMemoryStream = this.ExtractPdfPages(filePath, startPage, endPage))
                 {
                     byte[] data = tempMemoryStream.ToArray();
-                    using (MemoryStream ms = new MemoryStream(data))
-                    {
-                        File.WriteAllBytes(tempFilePath, data);
-                    }
+                    File.WriteAllBytes(tempFilePath, data);
                 }
 
                 foreach (Coordinate c in coordinates)
@@ -256,32 +253,32 @@ namespace BusinessLayer.Services.ReportService
                     string textByCoordinate;
                     if (c.PlaceHolder.Name == "Case No")
                     {
-                        textByCoordinate = ExtractTextFromPDF2((float)c.X1, (float)c.Y1, (float)c.X2, (float)c.Y2, (float)c.CanvasWidth, (float)c.CanvasHeight, tempFilePath, c.PageNo);
+                        textByCoordinate = ExtractTextFromPDF((float)c.X1, (float)c.Y1, (float)c.X2, (float)c.Y2, (float)c.CanvasWidth, (float)c.CanvasHeight, tempFilePath, c.PageNo);
                         caseObj.extracteddata[c.PlaceHolder.Name] = textByCoordinate;
                         caseObj.CaseNo = textByCoordinate;
                     }
                     else if (c.PlaceHolder.Name == "Name")
                     {
-                        textByCoordinate = CapitalizeEachWord(ExtractTextFromPDF2((float)c.X1, (float)c.Y1, (float)c.X2, (float)c.Y2, (float)c.CanvasWidth, (float)c.CanvasHeight, tempFilePath, c.PageNo));
+                        textByCoordinate = CapitalizeEachWord(ExtractTextFromPDF((float)c.X1, (float)c.Y1, (float)c.X2, (float)c.Y2, (float)c.CanvasWidth, (float)c.CanvasHeight, tempFilePath, c.PageNo));
                         caseObj.extracteddata[c.PlaceHolder.Name] = textByCoordinate;
                         caseObj.ClientName = textByCoordinate;
                     }
                     else
                     {
-                        textByCoordinate = CapitalizeEachWord(ExtractTextFromPDF2((float)c.X1, (float)c.Y1, (float)c.X2, (float)c.Y2, (float)c.CanvasWidth, (float)c.CanvasHeight, tempFilePath, c.PageNo));
+                        textByCoordinate = CapitalizeEachWord(ExtractTextFromPDF((float)c.X1, (float)c.Y1, (float)c.X2, (float)c.Y2, (float)c.CanvasWidth, (float)c.CanvasHeight, tempFilePath, c.PageNo));
                         caseObj.extracteddata[c.PlaceHolder.Name] = textByCoordinate;
                     }
                 }
                 
                 using (FileStream fileStream = new FileStream(tempFilePath, FileMode.Open, FileAccess.ReadWrite)) 
                 {
-                    IFormFile imageFile = new FormFile(fileStream, 0, fileStream.Length, casename, Path.GetFileName(tempFilePath))
+                    IFormFile caseFile = new FormFile(fileStream, 0, fileStream.Length, casename, Path.GetFileName(tempFilePath))
                     {
                         Headers = new HeaderDictionary(),
                         ContentType = "application/pdf"
                     };
 
-                    dynamic res = await _objectStorageService.CreateObject(saveLocationPath, imageFile, casename);
+                    dynamic res = await _objectStorageService.CreateObject(saveLocationPath, caseFile, casename);
                     if (res.StatusCode == 500)
                     {
                         throw new Exception(res.Message);
@@ -338,18 +335,17 @@ namespace BusinessLayer.Services.ReportService
             return outputPdfStream;
         }
 
-        private static string ExtractTextFromPDF2(float x1, float y1, float x2, float y2, float canvas_width, float canvas_height, string filePath, int pageNo)
+        private static string ExtractTextFromPDF(float x1, float y1, float x2, float y2, float canvas_width, float canvas_height, string filePath, int pageNo)
         {
             dynamic fitz = Py.Import("fitz");
 
-            int _pageNo = pageNo == 0 ? pageNo : pageNo - 1;
-            string pdfPath = filePath;
+            int pageIndex = pageNo == 0 ? pageNo : pageNo - 1;
             string extractedText = "";
 
-            dynamic pdfDocument = fitz.fitz.open(pdfPath);
+            dynamic pdfDocument = fitz.fitz.open(filePath);
             try
             {
-                dynamic pageObj = pdfDocument[_pageNo];
+                dynamic pageObj = pdfDocument[pageIndex];
                 float pageWidth = pageObj.mediabox[2];
                 float pageHeight = pageObj.mediabox[3];
 

@@ -72,7 +72,7 @@ namespace DataLayer.Repository.FinalizedDocumentsRepo
         /// <summary>
         /// type: "case" (the merged document), "coverletter", "passengers", or none for all three.
         /// </summary>
-        public async Task<ResponseType> DownlaodSingleFile(Guid caseId, string? type)
+        public async Task<ResponseType> DownloadSingleFile(Guid caseId, string? type)
         {
             var foundCase = await _context.Cases.Include(x => x.Passengers).FirstOrDefaultAsync(x => x.Id == caseId && x.Status == CaseStatuses.Finalized);
             if (foundCase == null)
@@ -103,7 +103,7 @@ namespace DataLayer.Repository.FinalizedDocumentsRepo
         /// <summary>
         /// One row a case: its number, client, pages and statuses, then every extracted value.
         /// </summary>
-        public async Task<ResponseType> ExportExcellData(Guid reportId)
+        public async Task<ResponseType> ExportExcelData(Guid reportId)
         {
             var cases = await _context.Cases.Where(x => x.ReportId == reportId).OrderBy(x => x.CreatedAt).ToListAsync();
             if (cases.Count == 0)
